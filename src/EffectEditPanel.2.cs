@@ -15,6 +15,7 @@ using Yukar.Tool;
 using ImageList = System.Collections.Generic.List<System.Drawing.Image>;
 using static Yukar.Common.Resource.NSprite;
 using Texture = Yukar.Common.Resource.Texture;
+using Util = Yukar.Common.Util;
 using ColorFormat = System.Drawing.Imaging.ColorPalette;
 using EffectEditorPlugin;
 using Yukar.Common.Rom;
@@ -373,7 +374,7 @@ namespace EffectEditorPlugin
         /// that kind and sizes the splitter to the visible rows. Change handlers can check the
         /// loading flag to ignore the writes made here.
         /// </summary>
-        void SetProperties(PropType inPropType, object data0, object data1 = null)
+        void SetProperties(PropType inPropType, object data0 = null, object data1 = null)
         {
             loading = true;
             int rowIdx = -1, colIdx = -1;

@@ -9,9 +9,10 @@ using System.Drawing;
 using Yukar.Common;
 using Yukar.Common.Rom;
 using Yukar.Common.Resource;
-using Yukar.Common.Resource.NSprite;
+using static Yukar.Common.Resource.NSprite;
 using System.Linq;
 using Yukar.Tool;
+using Util = Yukar.Common.Util;
 using System.Drawing.Imaging;
 
 namespace EffectEditorPlugin
@@ -38,7 +39,7 @@ namespace EffectEditorPlugin
                 return;
             }
             // grid側のレイヤー追加
-            dataGridView_timeline.Rows.Add(ROW_HEAD_SIZE + newNodeNum - dataGridView_timeline.RowCount);
+            dataGridView_timeline.Rows.Add(ROW_NODE_START + newNodeNum - dataGridView_timeline.RowCount);
 
             // layers側の追加
             while (rom.layers.Count < newNodeNum)
@@ -71,7 +72,7 @@ namespace EffectEditorPlugin
                 // レイヤーを逆順で表示するので反転する
                 int revI = rom.nodeNum - i - 1;
                 // Nodeの情報を更新する
-                dataGridView_timeline.Rows[ROW_HEAD_SIZE + i].HeaderCell.Value = getLayerNameOrDefault(revI);
+                dataGridView_timeline.Rows[ROW_NODE_START + i].HeaderCell.Value = getLayerNameOrDefault(revI);
             }
 
             // 幅調整
@@ -163,21 +164,21 @@ namespace EffectEditorPlugin
             currentRowIndex = e.RowIndex;
             currentColIndex = e.ColumnIndex;
 
-            if (e.RowIndex == ROW_INDEX_SCREEN_FLASH || e.RowIndex == ROW_INDEX_TARGET_FLASH)
+            if (e.RowIndex == ROW_SCREEN_FLASH || e.RowIndex == ROW_TARGET_FLASH)
             {
                 SetProperties(PropType.PROP_FLASH,
-                        e.RowIndex == ROW_INDEX_SCREEN_FLASH ? frame.screenFlash : frame.targetFlash,
+                        e.RowIndex == ROW_SCREEN_FLASH ? frame.screenFlash : frame.targetFlash,
                         null
                 );
             }
-            else if (e.RowIndex == ROW_INDEX_SE)
+            else if (e.RowIndex == ROW_SE)
             {
                 SetProperties(PropType.PROP_SE, frame.se, null);
             }
-            else if (e.RowIndex >= ROW_HEAD_SIZE
+            else if (e.RowIndex >= ROW_NODE_START
                     && dataGridView_timeline.SelectedCells.Count == 1)
             {
-                byte index = (byte)(rom.nodeNum - (e.RowIndex - ROW_HEAD_SIZE) - 1);
+                byte index = (byte)(rom.nodeNum - (e.RowIndex - ROW_NODE_START) - 1);
                 NodeDef node = frame.getNode(index, false);
                 // A node that holds no data is removed, so property edits start from a fresh node
                 // and empty nodes are not saved.
@@ -311,7 +312,7 @@ namespace EffectEditorPlugin
             {
                 //通常モード
                 //カーソル行が放出っ中ではなく、ノードのときのみ
-                if (copyInfo.tmpColumn < 0 && copyInfo.tmpRow >= ROW_HEAD_SIZE)
+                if (copyInfo.tmpColumn < 0 && copyInfo.tmpRow >= ROW_NODE_START)
                 {
                     sbToolStripButton_copy.Enabled = true;
                     sbToolStripButton_paste.Enabled = copyInfo.copyFlag == CopyFlag.LAYER || copyInfo.copyFlag == CopyFlag.MASK;
@@ -335,23 +336,23 @@ namespace EffectEditorPlugin
 
                         switch (cell.RowIndex)
                         {
-                            case ROW_INDEX_PROGRESS: //制御トラック
+                            case ROW_FRAME: //制御トラック
                                 sbToolStripButton_copy.Enabled = true;
                                 break;
-                            case ROW_INDEX_SCREEN_FLASH: //画面フラッシュ
+                            case ROW_SCREEN_FLASH: //画面フラッシュ
                                 sbToolStripButton_copy.Enabled = frame.screenFlash != null;
                                 break;
-                            case ROW_INDEX_TARGET_FLASH: //対象フラッシュ
+                            case ROW_TARGET_FLASH: //対象フラッシュ
                                 sbToolStripButton_copy.Enabled = frame.targetFlash != null;
                                 break;
-                            case ROW_INDEX_SE:
+                            case ROW_SE:
                                 sbToolStripButton_copy.Enabled = frame.se != Guid.Empty;
                                 break;
-                            case ROW_INDEX_NONE:
+                            case ROW_TIMING:
                                 break;
                             default://ノード
                                 NodeDef node = frame.getNode(
-                                        (byte)(rom.nodeNum - (cell.RowIndex - ROW_HEAD_SIZE) - 1), false);
+                                        (byte)(rom.nodeNum - (cell.RowIndex - ROW_NODE_START) - 1), false);
                                 sbToolStripButton_copy.Enabled = node != null &&
                                         (node.color != null || node.pos != null ||
                                         node.scale != null || node.rotate != null ||
@@ -440,7 +441,7 @@ namespace EffectEditorPlugin
                     // 保存しなくていい空状態になってるので
                     // 一時作成したノードを削除しておく
                     Frame oldFrame = rom.getFrame(currentColIndex, true);
-                    byte nodeNo = (byte)(rom.nodeNum - (currentRowIndex - ROW_HEAD_SIZE) - 1);
+                    byte nodeNo = (byte)(rom.nodeNum - (currentRowIndex - ROW_NODE_START) - 1);
                     oldFrame.removeNode(nodeNo);
                 }
 
@@ -469,9 +470,9 @@ namespace EffectEditorPlugin
                 List<int> selectIndices = new List<int>(dataGridView_timeline.SelectedCells.Count);
                 foreach (DataGridViewCell cell in dataGridView_timeline.SelectedCells)
                 {
-                    if (cell.RowIndex >= ROW_HEAD_SIZE)
+                    if (cell.RowIndex >= ROW_NODE_START)
                     {
-                        int nIdx = rom.nodeNum - (cell.RowIndex - ROW_HEAD_SIZE) - 1;
+                        int nIdx = rom.nodeNum - (cell.RowIndex - ROW_NODE_START) - 1;
                         // Each layer is listed once even when several of its cells are selected.
                         if (!selectIndices.Contains(nIdx))
                         {
@@ -486,7 +487,7 @@ namespace EffectEditorPlugin
         private void dataGridView_timeline_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
             // タイミング/ポジション
-            if (e.RowIndex == ROW_INDEX_NONE || e.RowIndex == ROW_INDEX_PROGRESS)
+            if (e.RowIndex == ROW_TIMING || e.RowIndex == ROW_FRAME)
             {
                 int val;
                 // Text that does not parse falls back to the frame's stored timing; past the last
@@ -499,7 +500,7 @@ namespace EffectEditorPlugin
                     }
                 }
 
-                if (e.RowIndex == ROW_INDEX_NONE)
+                if (e.RowIndex == ROW_TIMING)
                 {
                     // The first column's timing is never changed.
                     if (e.ColumnIndex > 0)
@@ -538,15 +539,15 @@ namespace EffectEditorPlugin
         {
             switch (row)
             {
-                case ROW_INDEX_NONE:
+                case ROW_TIMING:
                     return CopyFlag.NONE;
-                case ROW_INDEX_PROGRESS:
+                case ROW_FRAME:
                     return CopyFlag.FRAME;
-                case ROW_INDEX_SCREEN_FLASH:
+                case ROW_SCREEN_FLASH:
                     return CopyFlag.SCREEN_FLASH;
-                case ROW_INDEX_TARGET_FLASH:
+                case ROW_TARGET_FLASH:
                     return CopyFlag.TARGET_FLASH;
-                case ROW_INDEX_SE:
+                case ROW_SE:
                     return CopyFlag.SE;
                 // Every row below the fixed header rows is a layer row.
                 default:
@@ -576,7 +577,7 @@ namespace EffectEditorPlugin
             // A row-header click (column -1) on a layer row shows the layer menu; a column-header
             // click (row -1) shows the key-frame menu; a click on the corner header, where both
             // are negative, shows no menu at all.
-            bool forLayer = forFrame && !(row < ROW_HEAD_SIZE);
+            bool forLayer = forFrame && !(row < ROW_NODE_START);
             bool forAll = row < 0;
             if (forFrame && forAll)
             {
@@ -611,7 +612,7 @@ namespace EffectEditorPlugin
                 //レイヤーはマスク下に挿入不可
                 toolStripMenuItem_pasteInsertLayer.Enabled =
                         copyInfo.copyFlag == CopyFlag.LAYER;
-                toolStripMenuItem_upLayer.Enabled = row > ROW_HEAD_SIZE;
+                toolStripMenuItem_upLayer.Enabled = row > ROW_NODE_START;
                 toolStripMenuItem_downLayer.Enabled = row < (dataGridView_timeline.Rows.Count - 1);
             }
             else if (forAll)
@@ -648,21 +649,21 @@ namespace EffectEditorPlugin
                 Frame frame = rom.timeline[cell.ColumnIndex];
                 switch (cell.RowIndex)
                 {
-                    case ROW_INDEX_SCREEN_FLASH: //画面フラッシュ
+                    case ROW_SCREEN_FLASH: //画面フラッシュ
                         frame.screenFlash = null;
                         break;
-                    case ROW_INDEX_TARGET_FLASH: //対象フラッシュ
+                    case ROW_TARGET_FLASH: //対象フラッシュ
                         frame.targetFlash = null;
                         break;
-                    case ROW_INDEX_SE: //SE
+                    case ROW_SE: //SE
                         frame.se = Guid.Empty;
                         break;
-                    case ROW_INDEX_NONE:
+                    case ROW_TIMING:
                         break;
-                    case ROW_INDEX_PROGRESS:
+                    case ROW_FRAME:
                         break;
                     default: //ノード
-                        frame.removeNode((byte)(rom.nodeNum - (cell.RowIndex - ROW_HEAD_SIZE) - 1));
+                        frame.removeNode((byte)(rom.nodeNum - (cell.RowIndex - ROW_NODE_START) - 1));
                         break;
                 }
             }
@@ -699,7 +700,7 @@ namespace EffectEditorPlugin
                 foreach (DataGridViewCell cell in dataGridView_timeline.SelectedCells)
                 {
                     //選択セルからコントロールグループセル行は除く
-                    if (cell.RowIndex == ROW_INDEX_NONE)
+                    if (cell.RowIndex == ROW_TIMING)
                     {
                         continue;
                     }
@@ -766,10 +767,10 @@ namespace EffectEditorPlugin
                     Frame frame = rom.getFrame(cell.ColumnIndex, false);
                     int curRow = cell.RowIndex;
                     //コピーに行ったセルのノード番を取得
-                    byte index = (byte)(rom.nodeNum - (cell.RowIndex - ROW_HEAD_SIZE) - 1);
+                    byte index = (byte)(rom.nodeNum - (cell.RowIndex - ROW_NODE_START) - 1);
                     switch (curRow)
                     {
-                        case ROW_INDEX_PROGRESS: //制御トラック
+                        case ROW_FRAME: //制御トラック
                             int val;
                             // Text that does not parse is copied as 1.
                             if (int.TryParse(cell.Value.ToString(), out val) == false)
@@ -780,7 +781,7 @@ namespace EffectEditorPlugin
                             copyInfo.copyFlag |= CopyFlag.FRAME;
                             copyInfo.tmpFrame = val;
                             break;
-                        case ROW_INDEX_SCREEN_FLASH: //画面フラッシュ
+                        case ROW_SCREEN_FLASH: //画面フラッシュ
                             if (frame.screenFlash == null)
                             {
                                 // Each empty cell still writes a false flag, so every cell in
@@ -794,7 +795,7 @@ namespace EffectEditorPlugin
                                 copyInfo.copyFlag |= CopyFlag.SCREEN_FLASH;
                             }
                             break;
-                        case ROW_INDEX_TARGET_FLASH: //対象フラッシュ
+                        case ROW_TARGET_FLASH: //対象フラッシュ
                             if (frame.targetFlash == null)
                             {
                                 bw.Write(false);
@@ -806,11 +807,11 @@ namespace EffectEditorPlugin
                                 copyInfo.copyFlag |= CopyFlag.TARGET_FLASH;
                             }
                             break;
-                        case ROW_INDEX_SE: //SE
+                        case ROW_SE: //SE
                             bw.Write(frame.se.ToByteArray());
                             copyInfo.copyFlag |= CopyFlag.SE;
                             break;
-                        case ROW_INDEX_NONE:
+                        case ROW_TIMING:
                             break;
                         default: //ノード
                             NodeDef node = frame.getNode(index, false);
@@ -889,7 +890,7 @@ namespace EffectEditorPlugin
                 //選択されたセル全てで調査
                 foreach (DataGridViewCell cell in dataGridView_timeline.SelectedCells)
                 {
-                    if (cell.RowIndex == ROW_INDEX_NONE)
+                    if (cell.RowIndex == ROW_TIMING)
                     {
                         continue;
                     }
@@ -949,7 +950,7 @@ namespace EffectEditorPlugin
                 if (copyInfo.tmpRow < 0)
                 {
                     //選択行でないとき
-                    int margin = tmpCopyAreaMinRow + tmpCopyAreaMaxRow - ROW_HEAD_SIZE - rom.nodeNum;
+                    int margin = tmpCopyAreaMinRow + tmpCopyAreaMaxRow - ROW_NODE_START - rom.nodeNum;
                     //コピー元に対してノード数に余裕あるかチェック
                     if (margin > 0)
                     {
@@ -966,7 +967,7 @@ namespace EffectEditorPlugin
                 // A single source row counts as vertically repeatable only when it is a layer row;
                 // a one-row copy of a flash, SE or progress row is pasted once and is never tiled
                 // down the selection.
-                bool sameVerticalSize = (tmpCopyAreaMaxRow == 1) && (tmpCopyAreaMinRow >= ROW_HEAD_SIZE);
+                bool sameVerticalSize = (tmpCopyAreaMaxRow == 1) && (tmpCopyAreaMinRow >= ROW_NODE_START);
                 // When the copied area is one column wide the loop ignores the column count and
                 // runs until paseteX passes the right edge of the target selection, so one copied
                 // column is tiled across every selected column.
@@ -1008,7 +1009,7 @@ namespace EffectEditorPlugin
                         //該当コマの移動
                         switch (paseteCurRow)
                         {
-                            case ROW_INDEX_PROGRESS: //制御トラック
+                            case ROW_FRAME: //制御トラック
                                 int val = br.ReadInt32();
                                 if (notOutOfPasteCell)
                                 {
@@ -1016,7 +1017,7 @@ namespace EffectEditorPlugin
                                     dataGridView_timeline.Rows[paseteCurRow].Cells[paseteX].Value = val;
                                 }
                                 break;
-                            case ROW_INDEX_SCREEN_FLASH: //画面フラッシュ
+                            case ROW_SCREEN_FLASH: //画面フラッシュ
                                 if (br.ReadBoolean())
                                 {
                                     if (notOutOfPasteCell)
@@ -1030,7 +1031,7 @@ namespace EffectEditorPlugin
                                     }
                                 }
                                 break;
-                            case ROW_INDEX_TARGET_FLASH: //対象フラッシュ
+                            case ROW_TARGET_FLASH: //対象フラッシュ
                                 if (br.ReadBoolean())
                                 {
                                     if (notOutOfPasteCell)
@@ -1044,7 +1045,7 @@ namespace EffectEditorPlugin
                                     }
                                 }
                                 break;
-                            case ROW_INDEX_SE: //SE
+                            case ROW_SE: //SE
                                 {
                                     if (notOutOfPasteCell)
                                     {
@@ -1056,7 +1057,7 @@ namespace EffectEditorPlugin
                                     }
                                 }
                                 break;
-                            case ROW_INDEX_NONE:
+                            case ROW_TIMING:
                                 break;
                             default: //ノード
                                 //単一コピーの場合
@@ -1072,7 +1073,7 @@ namespace EffectEditorPlugin
                                         // from the grid row counted from the bottom. For example,
                                         // with nodeNum 4 the first layer row maps to node 3.
                                         byte index = (byte)(rom.nodeNum -
-                                                (paseteY - ROW_HEAD_SIZE) - 1);
+                                                (paseteY - ROW_NODE_START) - 1);
                                         NodeDef node = frame.getNode(index, true);
                                         node.load(br);
                                         node.index = index;

@@ -7,54 +7,19 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SBControl;
 using Yukar.Common;
-using Yukar.Common.GameData;
 using Yukar.Common.Resource;
 using Yukar.Common.Rom;
-using Yukar.Common.Rut;
 using Yukar.Engine;
 using Yukar.Engine.EffectDrawer;
 using Yukar.Tool;
 using Yukar.Tool.Controls;
 using Yukar.Tool.Popup;
+using Util = Yukar.Tool.Util;
 
 namespace EffectEditorPlugin
 {
     public partial class EffectEditPanel : EditPanel
     {
-        private Yukar.Common.Resource.NSprite         rom     = null;
-        private bool                                   loading = false;
-        private PropType                               propType;
-
-        private NSprite.NodeDef                        currentNode;
-        private Yukar.Common.Resource.Texture          currentTexture;
-        private Image                                  currentImage;
-
-        private const String DataTableDisplayMember = "Name";
-        private const String DataTableValueMember = "Id";
-
-        private DataTable dataTablePosScaleColorChange;     // Position, Scale, Color Change
-        private DataTable dataTableCellType;
-        private DataTable datatableSE;
-
-        private EffectPreviewControl effectPreviewControl;
-
-        private int currentRowIndex = 0;
-        private int currentColIndex = 0;
-
-        private PropertyGridPanel dataGridView_timeline;
-        private SBToolStripButton sbToolStripButton_target;
-        private ToolStripNumericUpDown toolStripNumericUpDown_Scale;
-        private PropertyGridPanel dataGridView_Properties;
-        
-        private bool linkLayerMakerEnabled = false;
-
-        private PictureBox pictureBox_image;
-        private SBToolStripButton sbToolStripButton_loop;
-        private SBTrackBar sbTrackBar_playTime;
-        private ToolStripMenuItem ToolStripMenuItem_insertMaskLayer;
-
-        private CopyInfo copyInfo = null;
-
         private void doDelete(bool inIsCut)
         {
             // tmpColumn must point at an existing frame, because the confirmation text reads that
@@ -89,7 +54,7 @@ namespace EffectEditorPlugin
                 diff = ((copyInfo.tmpColumn + 1) < this.rom.timeline.Count) ? (this.rom.timeline[(int)(copyInfo.tmpColumn + 1)].timing - this.rom.timeline[(int)copyInfo.tmpColumn].timing) : 0;
                 this.rom.timeline.RemoveAt(copyInfo.tmpColumn);
                 //ƒZƒ‹‚ج‚آ”‚ھ1‚ض‚ç‚³‚ê‚éپB
-                this.dataGridView_timeline.Rows[(int)espTimelineRow.Frame].Cells[this.dataGridView_timeline.ColumnCount - 2].ReadOnly = true;
+                this.dataGridView_timeline.Rows[ROW_FRAME].Cells[this.dataGridView_timeline.ColumnCount - 2].ReadOnly = true;
             }
             if (0 < diff)
             {
@@ -109,9 +74,9 @@ namespace EffectEditorPlugin
 
         private void doDeleteLayer()
         {
-            // Grid rows run bottom-up: the row just below espTimelineRow.Layerstart is the highest
+            // Grid rows run bottom-up: the row just below ROW_NODE_START is the highest
             // node index. Example: nodeNum 4 and tmpRow = Layerstart + 1 gives node index 2.
-            int nodeIndex = rom.nodeNum - (copyInfo.tmpRow - (int)espTimelineRow.Layerstart) - 1;
+            int nodeIndex = rom.nodeNum - (copyInfo.tmpRow - ROW_NODE_START) - 1;
             if (nodeIndex < 0 || rom.nodeNum <= nodeIndex)
             {
                 return;
@@ -245,7 +210,7 @@ namespace EffectEditorPlugin
                     }
                     SetProperties(PropType.PROP_NODE, outNode);
                     // The literal 5 is taken as the first layer row here, where other code uses
-                    // espTimelineRow.Layerstart.
+                    // ROW_NODE_START.
                     this.currentRowIndex = 5 + (int)rom.nodeNum - (int)outNode.index - 1;
                     this.currentColIndex = fi;
                 }
@@ -473,7 +438,7 @@ namespace EffectEditorPlugin
                     case PropType.PROP_FLASH:
                         // The front flash row edits screenFlash. Any other flash row edits
                         // targetFlash.
-                        var targetFlash = (this.currentRowIndex == (int)espTimelineRow.FrontFlash) ? frame.screenFlash : frame.targetFlash;
+                        var targetFlash = (this.currentRowIndex == ROW_SCREEN_FLASH) ? frame.screenFlash : frame.targetFlash;
                         // The flash exists only while a color is set. Clearing the color removes
                         // it, and setting one on an empty frame creates it.
                         if (targetFlash == null)
@@ -495,7 +460,7 @@ namespace EffectEditorPlugin
                                 targetFlash = null;
                             }
                         }
-                        if (this.currentRowIndex == (int)espTimelineRow.FrontFlash)
+                        if (this.currentRowIndex == ROW_SCREEN_FLASH)
                         {
                             frame.screenFlash = targetFlash;
                         }
@@ -510,7 +475,7 @@ namespace EffectEditorPlugin
                     case PropType.PROP_NODE:
                         // This uses the same bottom-up mapping from row to node index, narrowed to
                         // a byte.
-                        byte nodeIndex = (byte)(this.rom.nodeNum - (this.currentRowIndex - (int)espTimelineRow.Layerstart) - 1);
+                        byte nodeIndex = (byte)(this.rom.nodeNum - (this.currentRowIndex - ROW_NODE_START) - 1);
                         // A node left with nothing set is removed from the frame, not kept as an
                         // empty entry.
                         if (currentNode.isEmpty())
@@ -604,7 +569,7 @@ namespace EffectEditorPlugin
                 // Draw cut lines using hSlice and vSlice.
 
                 Rectangle rect = new Rectangle();
-                if (texture.slice == Yukar.Common.Resource.Texture.Slice.ByNum)
+                if (texture.slice == Yukar.Common.Resource.Texture.Slice.GRID)
                 {
                     if (0 < hSlice)
                     {
@@ -628,9 +593,9 @@ namespace EffectEditorPlugin
                     rect.Width = (0 < hSlice) ? image.Width / hSlice : image.Width;
                     rect.Height = (0 < vSlice) ? image.Height / vSlice : image.Height;
                 }
-                else if (texture.slice == Yukar.Common.Resource.Texture.Slice.BySize)
+                else if (texture.slice == Yukar.Common.Resource.Texture.Slice.FIXED)
                 {
-                    // BySize steps by hSlice and vSlice in pixels, so a zero value here would loop
+                    // FIXED steps by hSlice and vSlice in pixels, so a zero value here would loop
                     // without end.
                     for (int x = 0; x <= image.Width; x += hSlice)
                     {
@@ -688,14 +653,14 @@ namespace EffectEditorPlugin
             if (texture.shape == Yukar.Common.Resource.Texture.Shape.Rectangle)
             {
                 // Calc cell number for each of u, v.
-                if (texture.slice == Yukar.Common.Resource.Texture.Slice.ByNum)
+                if (texture.slice == Yukar.Common.Resource.Texture.Slice.GRID)
                 {
-                    // ByNum maps the pixel position to a cell index. Example: x 150 on a width of
+                    // GRID maps the pixel position to a cell index. Example: x 150 on a width of
                     // 300 with hSlice 4 gives cell 2.
                     x = x * hSlice / image.Width;
                     y = y * vSlice / image.Height;
                 }
-                else if (texture.slice == Yukar.Common.Resource.Texture.Slice.BySize)
+                else if (texture.slice == Yukar.Common.Resource.Texture.Slice.FIXED)
                 {
                     x /= hSlice;
                     y /= vSlice;
@@ -745,12 +710,11 @@ namespace EffectEditorPlugin
             }
         }
 
-        private readonly Color[] colors = new[] { Color.Red, Color.Blue, Color.Green, Color.Yellow, Color.Purple, Color.Pink, Color.CadetBlue };
         private void ToolStripMenuItem_insertLayer_Click(object sender, EventArgs e)
         {
             // A new layer goes in at the selected row's node index. Nodes at that index and above
             // move up by one, so the new layer ends up just above the selected row.
-            int nodeIndex = rom.nodeNum - (copyInfo.tmpRow - (int)espTimelineRow.Layerstart) - 1;
+            int nodeIndex = rom.nodeNum - (copyInfo.tmpRow - ROW_NODE_START) - 1;
             if (nodeIndex < 0 || this.rom.nodeNum <= nodeIndex)
             {
                 return;
@@ -767,7 +731,7 @@ namespace EffectEditorPlugin
             if (sender == this.ToolStripMenuItem_insertMaskLayer)
             {
                 // A mask is marked after nodeNum has grown, so the new index is within range.
-                this.rom.getLayerInfo(nodeIndex).type = NSprite.LayerSettings.LayerType.Mask;
+                this.rom.getLayerInfo(nodeIndex).type = NSprite.LayerSettings.LayerType.MASK;
             }
             foreach (Yukar.Common.Resource.NSprite.Frame fr in rom.timeline)
             {
@@ -801,13 +765,13 @@ namespace EffectEditorPlugin
             // lock, then mask.
             switch (effectPreviewControl.getLayerVisibleStatus(idx))
             {
-            case NSprite.LayerSettings.LayerState.Visible:
+            case NSprite.LayerSettings.LayerState.VISIBLE_VALID:
                 bmp = Properties.Resources._24_eyeopen;
                 break;
-            case NSprite.LayerSettings.LayerState.PreviewHide:
+            case NSprite.LayerSettings.LayerState.NEED_NULL_IMAGE:
                 bmp = Properties.Resources._24_eyehalfopen;
                 break;
-            case NSprite.LayerSettings.LayerState.EditHide:
+            case NSprite.LayerSettings.LayerState.VISIBLE_NONE:
                 bmp = Properties.Resources._24_eyeclose;
                 break;
             }
@@ -825,10 +789,10 @@ namespace EffectEditorPlugin
 
             switch (effectPreviewControl.getLayerLockStatus(idx))
             {
-            case NSprite.LayerSettings.LayerState.Unlock:
+            case NSprite.LayerSettings.LayerState.LOCK_NONE:
                 bmp = Properties.Resources._24_unlock;
                 break;
-            case NSprite.LayerSettings.LayerState.Lock:
+            case NSprite.LayerSettings.LayerState.LOCK_ON:
                 bmp = Properties.Resources._24_lock;
                 break;
             }
@@ -839,7 +803,7 @@ namespace EffectEditorPlugin
             }
             if (rom.GetMaskAvailable(idx))
             {
-                if (rom.getLayerInfo(idx).state.HasFlag(NSprite.LayerSettings.LayerState.Invalid))
+                if (rom.getLayerInfo(idx).state.HasFlag(NSprite.LayerSettings.LayerState.MASK_IN_VALID))
                 {
                     bmp = Properties.Resources.mask_disabled;
                 }
@@ -856,15 +820,15 @@ namespace EffectEditorPlugin
             DataGridView dgv = sender as DataGridView;
             if (dgv.RowHeadersVisible)
             {
-                if (e.RowIndex >= (int)espTimelineRow.Layerstart)
+                if (e.RowIndex >= ROW_NODE_START)
                 {
 
                     Rectangle rect = new Rectangle(e.RowBounds.Left, e.RowBounds.Top, dgv.RowHeadersWidth, e.RowBounds.Height);
                     Graphics g = e.Graphics;
                     // The same bottom-up mapping turns the grid row into a layer index.
-                    int idx = (int)rom.nodeNum - (e.RowIndex - (int)espTimelineRow.Layerstart) - 1;
+                    int idx = (int)rom.nodeNum - (e.RowIndex - ROW_NODE_START) - 1;
                     var info = rom.getLayerInfo(idx);
-                    if (info.type == NSprite.LayerSettings.LayerType.Mask)
+                    if (info.type == NSprite.LayerSettings.LayerType.MASK)
                     {
                         Rectangle rr = rect;
                         // The mask color comes from the mask number and cycles through the colors
@@ -877,7 +841,7 @@ namespace EffectEditorPlugin
                         // it stays readable.
                         g.DrawString(dgv.Rows[e.RowIndex].HeaderCell.Value as string, this.Font, Brushes.White, 16, 2 + rect.Y);
                     }
-                    else if(rom.GetMaskAvailable(idx) && !info.state.HasFlag(NSprite.LayerSettings.LayerState.Invalid))
+                    else if(rom.GetMaskAvailable(idx) && !info.state.HasFlag(NSprite.LayerSettings.LayerState.MASK_IN_VALID))
                     {
                         Rectangle rr = rect;
                         // A layer under a mask that is in effect gets a 4 pixel strip in its

@@ -5,23 +5,15 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using SBControl.Util;
-using DockSample;
 using EffectEditorPlugin.Properties;
 using EffectEditorPlugin;
 
 using Yukar.Common.Resource;
 using Yukar.Engine;
 using Yukar.Common;
-using YScene3DVx;
-using Yukar.Engine.NSprite;
-using Yukar.Common.Rom.Character;
 using Yukar.Tool.Popup;
-using Yukar.BattleEngine;
 using System.Runtime.InteropServices;
-using Yukar.Tool.PSDParser;
 using Yukar.Tool.Controls;
-using YukaAssetPack;
-using YukaAssetArchive;
 using Yukar.Common.Rom;
 
 namespace EffectEditorPlugin {

@@ -15,6 +15,7 @@ namespace EffectEditorPlugin {
             PROP_NODE,
             PROP_FLASH,
             PROP_SE,
+            PROP_PROPERTIES,
         };
 
         internal class CopyInfo {

@@ -4,11 +4,11 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Xml.Serialization;
 using Yukar.Common;
-using Yukar.Common.GameData;
 using Yukar.Common.Resource;
 using Yukar.Tool;
 
 using RomItem = Yukar.Common.Rom.RomItem;
+using Util = Yukar.Common.Util;
 using RomCategory = Yukar.Common.Rom.RomCategory;
 using System;
 using System.Drawing;

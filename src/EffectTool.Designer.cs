@@ -166,7 +166,7 @@ namespace EffectEditorPlugin
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            this.imageList1.ImageSize = new System.Drawing.Size(24, 24); this.imageList1.Images.AddRange(new System.Drawing.Image[] { global::EffectEditorPlugin.Properties.Resources.icon_load, global::EffectEditorPlugin.Properties.Resources.icon_load, global::EffectEditorPlugin.Properties.Resources._24_animationtool });
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "24_folderOpen.png");
             this.imageList1.Images.SetKeyName(1, "24_folderClose.png");

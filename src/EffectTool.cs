@@ -17,7 +17,6 @@ using Yukar.Tool;
 using Yukar.Engine;
 using SBControl.Util;
 using static Yukar.Common.Rom.RomItem;
-using Yukar.Common.Script.Params;
 using Util = Yukar.Tool.Util;
 
 namespace EffectEditorPlugin
