@@ -508,6 +508,8 @@ namespace EffectEditorPlugin
                         // A rejected change returns before anything is written back to the rom.
                         if (!rom.setTiming(e.ColumnIndex, val, false))
                         {
+                            // The grid shows the stored timings again.
+                            reflectFromRom();
                             return;
                         }
                     }
@@ -519,6 +521,7 @@ namespace EffectEditorPlugin
                     {
                         if (!rom.setFrame(e.ColumnIndex, val))
                         {
+                            reflectFromRom();
                             return;
                         }
                     }
@@ -760,7 +763,7 @@ namespace EffectEditorPlugin
                 bw.Write(tmpCellAreaMinY);    //上の座標
 
                 //コピータイプ取得
-                copyInfo.copyFlag = CopyFlag.NODE;
+                copyInfo.copyFlag = CopyFlag.NONE;
                 foreach (DataGridViewCell cell in sList)
                 {
                     //フレーム取得

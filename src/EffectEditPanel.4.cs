@@ -125,24 +125,21 @@ namespace EffectEditorPlugin
 
                 foreach (NodeState state in states)
                 {
-                    // With fi equal to the frame count this would index past the end. The case
-                    // that adds a new frame would only be reached if getNode were called after
-                    // getFrame.
+                    bool newFrame = false;
+                    // A drag on the column just past the last frame adds a new frame before its
+                    // node is taken. A column further out is ignored.
+                    if (needUpdate && fi == this.rom.timeline.Count)
+                    {
+                        this.rom.getFrame(fi, true);
+                        newFrame = true;
+                    }
+                    else if (fi >= this.rom.timeline.Count)
+                    {
+                        return;
+                    }
                     NSprite.NodeDef node = this.rom.timeline[fi].getNode(state.index, true);
                     if (needUpdate)
                     {
-                        bool newFrame = false;
-                        // A drag on the column just past the last frame adds a new frame. A column
-                        // further out is ignored.
-                        if (fi == this.rom.timeline.Count)
-                        {
-                            this.rom.getFrame(fi, true);
-                            newFrame = true;
-                        }
-                        else if (fi > this.rom.timeline.Count)
-                        {
-                            return;
-                        }
                         // A node with no position yet starts from the state's position, so the
                         // drag delta is applied on top of where the node is shown.
                         if (node.pos == null)

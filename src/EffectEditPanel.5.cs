@@ -132,6 +132,8 @@ namespace EffectEditorPlugin {
         }
 
         private void sbTextBox_rename_Leave(object sender, EventArgs e) {
+            // Only a rename in progress is applied; a finished one keeps its text in the box.
+            if (!sbTextBox_rename.Visible) { return; }
             sbTextBox_rename.Visible = false;
             // Empty text means the rename was cancelled, either by Escape or by clearing the text.
             // Leave can also run when no rename is pending, for example on scroll or delete, and
@@ -519,7 +521,9 @@ namespace EffectEditorPlugin {
                     }
                 }
             }
-            
+            // A copied mask layer makes the target layer a mask.
+            if (copyInfo.copyFlag == CopyFlag.MASK) { rom.getLayerInfo(_paramNodeIndex).type = NSprite.LayerSettings.LayerType.MASK; }
+
             reflectToRom();
             requestReflectFromRom();
             reflectToPreview(true);

@@ -334,9 +334,9 @@ namespace EffectEditorPlugin
             {
                 return;
             }
-            // Selection is read before setRom, because setRom clears the timeline rows.
-            var nextCurrentRow = dataGridView_timeline.SelectedCells.Count > 0 ? dataGridView_timeline.SelectedCells[0].RowIndex : -1;
-            var nextCurrentColumn = dataGridView_timeline.SelectedCells.Count > 0 ? dataGridView_timeline.SelectedCells[0].ColumnIndex : -1;
+            // The current cell is read before setRom, because setRom clears the timeline rows.
+            var nextCurrentRow = dataGridView_timeline.CurrentCell?.RowIndex ?? -1;
+            var nextCurrentColumn = dataGridView_timeline.CurrentCell?.ColumnIndex ?? -1;
             redoList.Push(undoList.Pop());
             // Popped here, then pushed back as the current state by pushUndo below.
             MemoryStream ms = undoList.Pop();
@@ -361,8 +361,8 @@ namespace EffectEditorPlugin
             {
                 return;
             }
-            var nextCurrentRow = dataGridView_timeline.SelectedCells.Count > 0 ? dataGridView_timeline.SelectedCells[0].RowIndex : -1;
-            var nextCurrentColumn = dataGridView_timeline.SelectedCells.Count > 0 ? dataGridView_timeline.SelectedCells[0].ColumnIndex : -1;
+            var nextCurrentRow = dataGridView_timeline.CurrentCell?.RowIndex ?? -1;
+            var nextCurrentColumn = dataGridView_timeline.CurrentCell?.ColumnIndex ?? -1;
             MemoryStream ms = redoList.Pop();
             ms.Seek(0, SeekOrigin.Begin);
             BinaryReader br = new BinaryReader(ms);
@@ -697,7 +697,8 @@ namespace EffectEditorPlugin
                 return;
             }
 
-            if (e.Control) {
+            // Read-only (system) motions take no editing shortcuts.
+            if (e.Control && dataGridView_timeline.IsEdit) {
                 bool isClipboad = copyInfo.tmpColumn < 0;
                 bool isFrame = copyInfo.tmpRow < 0;
                 switch (e.KeyCode)

@@ -331,6 +331,8 @@ namespace EffectEditorPlugin
             this.ShowCloseButton = true;
             this.ShowInTaskbar = false;
             this.ShowOKButton = true;
+            this.KeyPreview = true;
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.EffectTool_KeyDown);
             this.OnOK += new System.EventHandler(this.FormEffect_OnOK);
             this.OnApply += new System.EventHandler(this.EffectTool_OnApply);
             this.Deactivate += new System.EventHandler(this.EffectTool_Deactivate);

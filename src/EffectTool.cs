@@ -178,17 +178,19 @@ namespace EffectEditorPlugin
             if (folder == null)
                 return;
 
-            // After the drop, the motion whose sprite guid matches the dropped node is moved in
-            // the set's list to the node's new index. This keeps the model order equal to the tree
-            // order.
-            foreach (var motion in folder.motions)
+            // After the drop, the motion whose sprite guid matches the dropped node is moved from
+            // the set that had it to the node's new index in its new set. This keeps the model
+            // order equal to the tree order.
+            var owner = getSpriteSetList(catalog.getRootFolderFromSignature(4399, false))
+                .FirstOrDefault(x => x != null && x.motions.Any(m => m.sprite.getGuid() == sprite.guId)) ?? folder;
+            foreach (var motion in owner.motions)
             {
                 if (motion.sprite.getGuid() == sprite.guId)
                 {
                     var removeNode = motion;
                     // Remove before Insert, so the index refers to the list without the moved
                     // item. A motion moving from 0 to node index 2 ends up third.
-                    folder.motions.Remove(removeNode);
+                    owner.motions.Remove(removeNode);
                     folder.motions.Insert(inNode.Index, removeNode);
                     break;
                 }
@@ -585,6 +587,8 @@ namespace EffectEditorPlugin
                         sprite = new NSprite();
                         sprite.name = Properties.Resources.str_Motion;
                         sprite.name = Util.getUniqueName(this.catalog, sprite);
+                        // The editor needs at least one frame, as a texture's motion has.
+                        sprite.timeline.Add(new NSprite.Frame());
                         this.catalog.addItem(sprite, Catalog.OVERWRITE_RULES.ID);
                     }
 
