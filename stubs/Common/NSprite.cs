@@ -169,61 +169,75 @@ namespace Yukar.Common.Resource
 
             static int getType(InterpolateType? t) => t == null ? 0 : (int)t + 1;
             static InterpolateType toInterpolate(int type) => (InterpolateType)(type - 1);
-            ColorDef Color => color ?? (color = new ColorDef());
-            PosDef Pos => pos ?? (pos = new PosDef());
-            ScaleDef Scale => scale ?? (scale = new ScaleDef());
-            RotateDef Rotate => rotate ?? (rotate = new RotateDef());
-            CellDef Cell => cell ?? (cell = new CellDef());
+
+            // The values in force while a change is not set on this node (type 0): shown in the
+            // grid, and taken up again when a type is chosen. A grid setting a type to 0 parks the
+            // change here, so an inherited value stays on show.
+            ColorDef shownColor;
+            PosDef shownPos;
+            ScaleDef shownScale;
+            RotateDef shownRotate;
+            CellDef shownCell;
+            ColorDef Color => color ?? (color = shownColor == null ? new ColorDef() : new ColorDef(shownColor));
+            PosDef Pos => pos ?? (pos = shownPos == null ? new PosDef() : new PosDef(shownPos));
+            ScaleDef Scale => scale ?? (scale = shownScale == null ? new ScaleDef() : new ScaleDef(shownScale));
+            RotateDef Rotate => rotate ?? (rotate = shownRotate == null ? new RotateDef() : new RotateDef(shownRotate));
+            CellDef Cell => cell ?? (cell = shownCell == null ? new CellDef() : new CellDef(shownCell));
+            ColorDef ShownColor => color ?? shownColor;
+            PosDef ShownPos => pos ?? shownPos;
+            ScaleDef ShownScale => scale ?? shownScale;
+            RotateDef ShownRotate => rotate ?? shownRotate;
+            CellDef ShownCell => cell ?? shownCell;
 
             [DisplayName("Color change")]
             public int ColorDefType
             {
                 get { return getType(color?.interpolate); }
-                set { if (value == 0) color = null; else Color.interpolate = toInterpolate(value); }
+                set { if (value == 0) { shownColor = ShownColor; color = null; } else Color.interpolate = toInterpolate(value); }
             }
             [DisplayName("Red")]
-            public int R { get { return color?.r ?? 255; } set { Color.r = value; } }
+            public int R { get { return ShownColor?.r ?? 255; } set { Color.r = value; } }
             [DisplayName("Green")]
-            public int G { get { return color?.g ?? 255; } set { Color.g = value; } }
+            public int G { get { return ShownColor?.g ?? 255; } set { Color.g = value; } }
             [DisplayName("Blue")]
-            public int B { get { return color?.b ?? 255; } set { Color.b = value; } }
+            public int B { get { return ShownColor?.b ?? 255; } set { Color.b = value; } }
             [DisplayName("Alpha")]
-            public int A { get { return color?.a ?? 255; } set { Color.a = value; } }
+            public int A { get { return ShownColor?.a ?? 255; } set { Color.a = value; } }
             [DisplayName("Invert")]
-            public bool Invert { get { return color?.invert ?? false; } set { Color.invert = value; } }
+            public bool Invert { get { return ShownColor?.invert ?? false; } set { Color.invert = value; } }
 
             [DisplayName("Position change")]
             public int PosDefType
             {
                 get { return getType(pos?.interpolate); }
-                set { if (value == 0) pos = null; else Pos.interpolate = toInterpolate(value); }
+                set { if (value == 0) { shownPos = ShownPos; pos = null; } else Pos.interpolate = toInterpolate(value); }
             }
             [DisplayName("X")]
-            public int X { get { return pos?.x ?? 0; } set { Pos.x = value; } }
+            public int X { get { return ShownPos?.x ?? 0; } set { Pos.x = value; } }
             [DisplayName("Y")]
-            public int Y { get { return pos?.y ?? 0; } set { Pos.y = value; } }
+            public int Y { get { return ShownPos?.y ?? 0; } set { Pos.y = value; } }
             [DisplayName("Z")]
-            public int Z { get { return pos?.z ?? 0; } set { Pos.z = value; } }
+            public int Z { get { return ShownPos?.z ?? 0; } set { Pos.z = value; } }
 
             [DisplayName("Scale change")]
             public int ScaleDefType
             {
                 get { return getType(scale?.interpolate); }
-                set { if (value == 0) scale = null; else Scale.interpolate = toInterpolate(value); }
+                set { if (value == 0) { shownScale = ShownScale; scale = null; } else Scale.interpolate = toInterpolate(value); }
             }
             [DisplayName("Scale X (%)")]
-            public int ScaleX { get { return scale?.x ?? 100; } set { Scale.x = value; } }
+            public int ScaleX { get { return ShownScale?.x ?? 100; } set { Scale.x = value; } }
             [DisplayName("Scale Y (%)")]
-            public int ScaleY { get { return scale?.y ?? 100; } set { Scale.y = value; } }
+            public int ScaleY { get { return ShownScale?.y ?? 100; } set { Scale.y = value; } }
 
             [DisplayName("Rotation change")]
             public int RotateDefType
             {
                 get { return getType(rotate?.interpolate); }
-                set { if (value == 0) rotate = null; else Rotate.interpolate = toInterpolate(value); }
+                set { if (value == 0) { shownRotate = ShownRotate; rotate = null; } else Rotate.interpolate = toInterpolate(value); }
             }
             [DisplayName("Angle")]
-            public int Angle { get { return rotate?.angle ?? 0; } set { Rotate.angle = value; } }
+            public int Angle { get { return ShownRotate?.angle ?? 0; } set { Rotate.angle = value; } }
 
             [DisplayName("Image")]
             public Guid CellDefType
@@ -237,6 +251,7 @@ namespace Yukar.Common.Resource
                 {
                     if (value == Guid.Empty)
                     {
+                        shownCell = ShownCell;
                         cell = null;
                         return;
                     }
@@ -252,9 +267,9 @@ namespace Yukar.Common.Resource
                 }
             }
             [DisplayName("Cell X")]
-            public int CellX { get { return cell?.srcX ?? 0; } set { Cell.srcX = value; } }
+            public int CellX { get { return ShownCell?.srcX ?? 0; } set { Cell.srcX = value; } }
             [DisplayName("Cell Y")]
-            public int CellY { get { return cell?.srcY ?? 0; } set { Cell.srcY = value; } }
+            public int CellY { get { return ShownCell?.srcY ?? 0; } set { Cell.srcY = value; } }
 
             // Editing-only mirror of the frame's sound.
             [Category("Sound")]

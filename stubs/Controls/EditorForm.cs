@@ -1,6 +1,6 @@
 // Stand-in for the host's tool window base (Yukar.Tool.Controls.EditorForm), which can't be had
-// here: the SBEditorForm dialog plus minimize / maximize / close buttons at the right of the caption
-// strip, and a HaveChangedItem query asked before the close button discards edits.
+// here: the SBEditorForm dialog plus minimize / maximize buttons left of its close button on the
+// caption strip, and a HaveChangedItem query asked before the close button discards edits.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -11,7 +11,6 @@ namespace Yukar.Tool.Controls
     {
         // Made by field initializers: the base constructor already lays the form out.
         protected Button maximizeButton = NewCaptionButton("□");
-        protected Button closeButton = NewCaptionButton("×");
         protected Button minimizeButton = NewCaptionButton("_");
 
         /// <summary>Asked by the close button: true when there are unsaved changes.</summary>
@@ -21,21 +20,11 @@ namespace Yukar.Tool.Controls
         {
             minimizeButton.Click += (s, e) => WindowState = FormWindowState.Minimized;
             maximizeButton.Click += (s, e) => WindowState = WindowState == FormWindowState.Maximized ? FormWindowState.Normal : FormWindowState.Maximized;
-            closeButton.MouseClick += (s, e) => CloseButton_ClickedHandler(s, e);
-            foreach (var b in new[] { minimizeButton, maximizeButton, closeButton })
+            foreach (var b in new[] { minimizeButton, maximizeButton })
             {
                 Controls.Add(b);
                 b.BringToFront();
             }
-        }
-
-        static Button NewCaptionButton(string text)
-        {
-            return new Button
-            {
-                Text = text, Size = new Size(28, 24), FlatStyle = FlatStyle.Flat, TabStop = false,
-                ForeColor = SystemColors.ControlLightLight, BackColor = SystemColors.ControlDarkDark
-            };
         }
 
         public override void CloseButton_ClickedHandler(object sender, MouseEventArgs e)
@@ -51,8 +40,8 @@ namespace Yukar.Tool.Controls
             base.OnLayout(levent);
             minimizeButton.Visible = MinimizeBox;
             maximizeButton.Visible = MaximizeBox;
-            int x = ClientSize.Width - 2;
-            foreach (var b in new[] { closeButton, maximizeButton, minimizeButton })
+            int x = closeButton.Left;
+            foreach (var b in new[] { maximizeButton, minimizeButton })
             {
                 if ((b == maximizeButton && !MaximizeBox) || (b == minimizeButton && !MinimizeBox))
                     continue;

@@ -35,6 +35,17 @@ namespace Yukar.Tool.Controls
         /// <summary>Edit mode flag read by the owner (copy / paste / menus).</summary>
         public bool IsEdit { get; set; } = true;
 
+        // Outside edit mode (a read-only motion) no cell can be edited, nor its picker opened.
+        protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
+        {
+            if (!IsEdit)
+            {
+                e.Cancel = true;
+                return;
+            }
+            base.OnCellBeginEdit(e);
+        }
+
         /// <summary>Builds the rows for a new type, otherwise only refreshes the values.</summary>
         public object EditData
         {
@@ -118,6 +129,8 @@ namespace Yukar.Tool.Controls
             {
                 foreach (var pair in rowProperties)
                 {
+                    if (pair.Key >= RowCount)
+                        continue;
                     object value = pair.Value.GetValue(editData);
                     var cell = Rows[pair.Key].Cells[1];
                     if (!Equals(cell.Value, value))

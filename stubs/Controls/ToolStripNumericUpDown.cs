@@ -7,9 +7,16 @@ namespace Yukar.Tool.Controls
 {
     public class ToolStripNumericUpDown : ToolStripControlHost
     {
-        public ToolStripNumericUpDown() : base(new NumericUpDown())
+        public ToolStripNumericUpDown() : base(new NumericUpDown { DecimalPlaces = 2 })
         {
+            // Keeps the size given (the hosted box's own preferred width is only its arrows).
+            AutoSize = false;
             NumericUpDown.ValueChanged += (s, e) => ValueChanged?.Invoke(this, e);
+        }
+
+        public override System.Drawing.Size GetPreferredSize(System.Drawing.Size constrainingSize)
+        {
+            return Size;
         }
 
         public event EventHandler ValueChanged;

@@ -38,8 +38,11 @@ namespace Yukar.Tool.Popup
         public RomItem selectRom { get; private set; }
         // Every chosen item.
         public List<RomItem> totalNewList = new List<RomItem>();
-        // Resources imported while the dialog was open; there is no import here.
+        // Resources imported while the dialog was open.
         public List<object> addList = new List<object>();
+        bool offerNew;
+        // Imports a texture or sound file; shown for those types.
+        readonly Button import;
 
         public SelectResourceDialog()
         {
@@ -49,8 +52,15 @@ namespace Yukar.Tool.Popup
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Right | AnchorStyles.Top, Location = new Point(152, 6) };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Right | AnchorStyles.Top, Location = new Point(236, 6) };
+            import = new Button { Text = "Import...", Location = new Point(6, 6) };
+            import.Click += (s, e) =>
+            {
+                using (var dlg = new OpenFileDialog())
+                    if (dlg.ShowDialog(this) == DialogResult.OK)
+                        importFile(dlg.FileName);
+            };
             var bottom = new Panel { Dock = DockStyle.Bottom, Height = 36 };
-            bottom.Controls.AddRange(new Control[] { ok, cancel });
+            bottom.Controls.AddRange(new Control[] { import, ok, cancel });
             Controls.Add(list);
             Controls.Add(bottom);
             AcceptButton = ok;
@@ -85,22 +95,25 @@ namespace Yukar.Tool.Popup
             emptyName = name;
         }
 
-        // Chooses the item type. inMultiSelect allows picking several. The other flags pick host
-        // library sources that don't exist here.
-        public void setType(Type type, bool inFlag1, bool inMultiSelect, bool inFlag3, bool inFlag4, bool inFlag5, bool inFlag6)
+        // Chooses the item type. inMultiSelect allows picking several; inOfferNew adds a "(new)"
+        // entry. The other flags pick host library sources that don't exist here.
+        public void setType(Type type, bool inFlag1, bool inMultiSelect, bool inOfferNew, bool inFlag4, bool inFlag5, bool inFlag6)
         {
             itemType = type;
+            offerNew = inOfferNew;
             list.SelectionMode = inMultiSelect ? SelectionMode.MultiExtended : SelectionMode.One;
         }
 
-        // Lists the catalog's items of the type, after the empty entry if one is named. Sprite sets
-        // get a "(new)" entry (a set with an empty guid) and leave out sets already in a folder.
+        // Lists the catalog's items of the type, after the empty entry if one is named. The "(new)"
+        // entry is a set with an empty guid for sets, else an item of no resource type (a blank
+        // motion for the tool). Sprite sets already in a folder are left out.
         protected override void OnLoad(EventArgs e)
         {
             if (emptyName != null)
                 list.Items.Add(new Entry { text = emptyName });
-            if (itemType == typeof(NSpriteSet))
-                list.Items.Add(new Entry { rom = new NSpriteSet { guId = Guid.Empty }, text = "(new)" });
+            import.Visible = itemType == typeof(Texture) || itemType == typeof(SoundResource);
+            if (offerNew)
+                list.Items.Add(new Entry { rom = itemType == typeof(NSpriteSet) ? new NSpriteSet { guId = Guid.Empty } : new RomItem { guId = Guid.Empty }, text = "(new)" });
             foreach (var rom in CatalogManager.getSelf().catalog.getFilteredItemList(itemType))
             {
                 if (rom.Parent == null || !(rom is NSpriteSet))
@@ -115,6 +128,18 @@ namespace Yukar.Tool.Popup
                 }
             }
             base.OnLoad(e);
+        }
+
+        // Adds a texture or sound made from the file to the project and selects it.
+        public void importFile(string path)
+        {
+            var catalog = CatalogManager.getSelf().catalog;
+            ResourceItem rom = itemType == typeof(SoundResource) ? new SoundResource { path = path } : (ResourceItem)new Texture { path = path };
+            rom.name = System.IO.Path.GetFileNameWithoutExtension(path);
+            catalog.addItem(rom, Catalog.OVERWRITE_RULES.ID);
+            catalog.getRootFolderFromSignature(Catalog.getSignatureFromType(rom.GetType())).AddChild(rom, false);
+            addList.Add(rom);
+            list.SetSelected(list.Items.Add(new Entry { rom = rom, text = rom.Name }), true);
         }
 
         // Picks a sound (or none); true on OK with the chosen guid.

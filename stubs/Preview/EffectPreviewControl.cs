@@ -16,7 +16,7 @@ namespace Yukar.Tool.Controls
     using LayerState = Yukar.Common.Resource.NSprite.LayerSettings.LayerState;
     using NodeState = Yukar.Engine.EffectDrawer.NodeState;
 
-    public class EffectPreviewControl : Control
+    public class EffectPreviewControl : Control, IMessageFilter
     {
         const LayerState VISIBLE_BITS = LayerState.VISIBLE_VALID | LayerState.NEED_NULL_IMAGE | LayerState.VISIBLE_NONE;
         const LayerState LOCK_BITS = LayerState.LOCK_NONE | LayerState.LOCK_ON;
@@ -338,6 +338,31 @@ namespace Yukar.Tool.Controls
         {
             base.OnKeyDown(e);
             onKey?.Invoke(e);
+        }
+
+        // The wheel turned over the preview reaches it even when another control has the focus.
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            Application.AddMessageFilter(this);
+        }
+
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            Application.RemoveMessageFilter(this);
+            base.OnHandleDestroyed(e);
+        }
+
+        bool IMessageFilter.PreFilterMessage(ref Message m)
+        {
+            const int WM_MOUSEWHEEL = 0x020A;
+            if (m.Msg != WM_MOUSEWHEEL || m.HWnd == Handle || !Visible || !ClientRectangle.Contains(PointToClient(Cursor.Position)))
+            {
+                return false;
+            }
+            int delta = (short)((long)m.WParam >> 16);
+            OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, delta));
+            return true;
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)

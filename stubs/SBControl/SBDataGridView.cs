@@ -1,6 +1,7 @@
 // Stand-in for the host's grid (SBControl.SBDataGridView) and its numeric cell, which can't be had
-// here: a DataGridView whose cells can be found by a string key (Cells[i] = cell and CurrentCell
-// behave as on .NET when run on Mono), and a text cell that keeps its value inside
+// here: a DataGridView whose cells can be found by a string key (Cells[i] = cell, CurrentCell,
+// row auto-size, content clicks and header clicks work as the plug-in expects when run on
+// Mono), and a text cell that keeps its value inside
 // MinValue..MaxValue at DecimalPlaces.
 using System;
 using System.Collections.Generic;
@@ -58,6 +59,100 @@ namespace SBControl
             {
                 if (value != base.CurrentCell)
                     base.CurrentCell = value;
+            }
+        }
+
+        // Mono does not resize rows to their contents when values change, even with
+        // AutoSizeRowsMode on; a multi-line cell then shows only its first line.
+        protected override void OnCellValueChanged(DataGridViewCellEventArgs e)
+        {
+            base.OnCellValueChanged(e);
+            if (AutoSizeRowsMode != DataGridViewAutoSizeRowsMode.None && e.RowIndex >= 0 && e.RowIndex < RowCount)
+                FitRowHeight(Rows[e.RowIndex]);
+        }
+
+        void FitRowHeight(DataGridViewRow row)
+        {
+            int height = RowTemplate.Height;
+            foreach (DataGridViewCell cell in row.Cells)
+            {
+                string text = cell.Value as string;
+                if (string.IsNullOrEmpty(text))
+                    continue;
+                var font = cell.InheritedStyle.Font ?? Font;
+                var size = TextRenderer.MeasureText(text, font, new System.Drawing.Size(Math.Max(cell.OwningColumn.Width - 4, 1), 0), TextFormatFlags.WordBreak);
+                height = Math.Max(height, size.Height + 6);
+            }
+            if (row.Height != height)
+                row.Height = height;
+        }
+
+        // Mono raises no mouse click events for the row, column and corner headers, no
+        // RowHeaderMouseDoubleClick, and CellContentClick only over a cell's text (after
+        // CellMouseClick). Here a left click anywhere in a text cell counts as a click on its
+        // content, as the timeline expects, and the header events are raised from the mouse.
+        bool headerClicked, rowHeaderDoubleClicked;
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            headerClicked = rowHeaderDoubleClicked = false;
+            base.OnMouseDown(e);
+        }
+
+        // Mono's OnCellMouseClick fails for a header (it looks up the cell), so for headers the
+        // handlers are called directly.
+        static readonly object cellMouseClickKey = typeof(DataGridView).GetField("CellMouseClickEvent",
+            System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.GetValue(null);
+
+        protected override void OnCellMouseClick(DataGridViewCellMouseEventArgs e)
+        {
+            if (e.RowIndex < 0 || e.ColumnIndex < 0)
+            {
+                headerClicked = true;
+                if (cellMouseClickKey != null)
+                    (Events[cellMouseClickKey] as DataGridViewCellMouseEventHandler)?.Invoke(this, e);
+                return;
+            }
+            base.OnCellMouseClick(e);
+            if (e.Button != MouseButtons.Left || e.RowIndex < 0 || e.ColumnIndex < 0 || e.RowIndex >= RowCount || e.ColumnIndex >= ColumnCount)
+                return;
+            var cell = this[e.ColumnIndex, e.RowIndex];
+            if (cell is DataGridViewTextBoxCell && !cell.ContentBounds.Contains(e.X, e.Y))
+                OnCellContentClick(new DataGridViewCellEventArgs(e.ColumnIndex, e.RowIndex));
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (headerClicked)
+                return;
+            var hit = HitTest(e.X, e.Y);
+            if (hit.Type != DataGridViewHitTestType.RowHeader && hit.Type != DataGridViewHitTestType.ColumnHeader && hit.Type != DataGridViewHitTestType.TopLeftHeader)
+                return;
+            headerClicked = true;
+            var r = hit.Type == DataGridViewHitTestType.TopLeftHeader ? System.Drawing.Rectangle.Empty : GetCellDisplayRectangle(hit.ColumnIndex, hit.RowIndex, false);
+            var args = new DataGridViewCellMouseEventArgs(hit.ColumnIndex, hit.RowIndex, e.X - r.X, e.Y - r.Y, e);
+            OnCellMouseClick(args);
+            if (hit.Type == DataGridViewHitTestType.RowHeader)
+                OnRowHeaderMouseClick(args);
+            else if (hit.Type == DataGridViewHitTestType.ColumnHeader)
+                OnColumnHeaderMouseClick(args);
+        }
+
+        protected override void OnRowHeaderMouseDoubleClick(DataGridViewCellMouseEventArgs e)
+        {
+            rowHeaderDoubleClicked = true;
+            base.OnRowHeaderMouseDoubleClick(e);
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            var hit = HitTest(e.X, e.Y);
+            if (!rowHeaderDoubleClicked && hit.Type == DataGridViewHitTestType.RowHeader && hit.RowIndex >= 0)
+            {
+                var r = GetCellDisplayRectangle(-1, hit.RowIndex, false);
+                OnRowHeaderMouseDoubleClick(new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X - r.X, e.Y - r.Y, e));
             }
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the host's editor dialog base (SBControl.SBEditorForm), which can't be had here: a
-// form with a caption strip (image and text) painted at the top and a button bar (OK, Apply, Cancel,
-// Close) kept at the bottom. Both live in the form's Padding, so docked content fills the rest
-// whatever its child order.
+// form with a caption strip (image, text and the window's close button) at the top and a button bar
+// (OK, Apply, Cancel, Close) kept at the bottom. Both live in the form's Padding, so docked content
+// fills the rest whatever its child order. A modal one closes as on .NET (see DialogResult).
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -12,12 +12,19 @@ namespace SBControl
     {
         protected const int CaptionHeight = 32;
         const int BarHeight = 40;
+        const int WM_CLOSE = 0x0010;
+
+        // The window's close button, at the right of the caption strip. A field initializer, as
+        // derived forms' designers set it up.
+        protected Button closeButton = NewCaptionButton("×");
 
         readonly FlowLayoutPanel buttonBar = new FlowLayoutPanel();
         readonly Button okButton, applyButton, cancelButton, closeBarButton;
         bool showOK, showApply, showCancel, showClose, enableApply = true;
         Image captionImage;
         string captionImageText = "";
+        DialogResult? pendingResult;
+        bool closeCalled, inClosing;
 
         public event EventHandler OnOK;
         public event EventHandler OnApply;
@@ -42,6 +49,9 @@ namespace SBControl
                 CloseIfModeless();
             });
             Controls.Add(buttonBar);
+            closeButton.MouseClick += (s, e) => CloseButton_ClickedHandler(s, e);
+            Controls.Add(closeButton);
+            closeButton.BringToFront();
             Padding = new Padding(0, CaptionHeight, 0, BarHeight);
             SetStyle(ControlStyles.ResizeRedraw, true);
         }
@@ -52,6 +62,67 @@ namespace SBControl
             b.Click += click;
             buttonBar.Controls.Add(b);
             return b;
+        }
+
+        protected static Button NewCaptionButton(string text)
+        {
+            return new Button
+            {
+                Text = text, Size = new Size(28, 24), FlatStyle = FlatStyle.Flat, TabStop = false,
+                ForeColor = SystemColors.ControlLightLight, BackColor = SystemColors.ControlDarkDark
+            };
+        }
+
+        // On .NET a modal form closes once DialogResult is set and its handler has returned, with
+        // CloseReason.None, while Close() or the close box gives UserClosing with DialogResult
+        // already Cancel. Mono closes inside the setter and gives UserClosing with DialogResult None
+        // for both, so the setter is held back to the message loop and WM_CLOSE is turned into a
+        // Cancel result here. The host's dialogs rely on .NET's way.
+        public new DialogResult DialogResult
+        {
+            get { return pendingResult ?? base.DialogResult; }
+            set
+            {
+                if (!Modal || inClosing || value == DialogResult.None)
+                {
+                    pendingResult = null;
+                    base.DialogResult = value;
+                    return;
+                }
+                if (pendingResult == null)
+                    BeginInvoke((Action)(() =>
+                    {
+                        if (pendingResult is DialogResult result)
+                        {
+                            pendingResult = null;
+                            base.DialogResult = result;
+                        }
+                    }));
+                pendingResult = value;
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg != WM_CLOSE || !Modal)
+            {
+                base.WndProc(ref m);
+                return;
+            }
+            var result = DialogResult == DialogResult.None ? DialogResult.Cancel : DialogResult;
+            pendingResult = null;
+            closeCalled = true;
+            try { base.DialogResult = result; }
+            finally { closeCalled = false; }
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            var args = new FormClosingEventArgs(Modal && !closeCalled ? CloseReason.None : e.CloseReason, e.Cancel);
+            inClosing = true;
+            try { base.OnFormClosing(args); }
+            finally { inClosing = false; }
+            e.Cancel = args.Cancel;
         }
 
         // A modal form closes by itself once DialogResult is set; a modeless one needs Close.
@@ -114,6 +185,7 @@ namespace SBControl
         {
             base.OnLayout(levent);
             buttonBar.SetBounds(0, ClientSize.Height - BarHeight, ClientSize.Width, BarHeight);
+            closeButton.Location = new Point(ClientSize.Width - 2 - closeButton.Width, (CaptionHeight - closeButton.Height) / 2);
         }
 
         protected override void OnPaint(PaintEventArgs e)

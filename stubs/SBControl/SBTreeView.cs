@@ -58,6 +58,15 @@ namespace SBControl
         string searchText = "";
         List<Entry> fullTree;
         List<TreeNode> shownNodes;
+        HashSet<TreeNode> matches;
+
+        public MultiSelectTreeView()
+        {
+            // Mono's TreeView makes the args that TreeNode.EndEdit(true) uses on the first label
+            // edit only, so ending an edit before any would throw; they are made up front.
+            typeof(TreeView).GetField("edit_args", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                ?.SetValue(this, new NodeLabelEditEventArgs(null));
+        }
 
         public List<TreeNode> SelectedNodes { get; } = new List<TreeNode>();
         public Func<TreeNode, string, bool> NodeCheck { get; set; }
@@ -244,13 +253,18 @@ namespace SBControl
             BeginUpdate();
             Nodes.Clear();
             Detach(fullTree);
+            Restore(Nodes, fullTree);
             if (searchText.Length == 0)
             {
-                Restore(Nodes, fullTree);
                 fullTree = null;
             }
             else
             {
+                // Nodes are checked in the whole tree, as NodeCheck may look at their parents.
+                matches = new HashSet<TreeNode>(ParseAllNodes().Where(n => NodeCheck != null ? NodeCheck(n, searchText)
+                    : n.Text.IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0));
+                Nodes.Clear();
+                Detach(fullTree);
                 Filter(Nodes, fullTree);
                 ExpandAll();
             }
@@ -291,8 +305,7 @@ namespace SBControl
             bool any = false;
             foreach (var e in entries)
             {
-                bool self = NodeCheck != null ? NodeCheck(e.Node, searchText)
-                    : e.Node.Text.IndexOf(searchText, StringComparison.OrdinalIgnoreCase) >= 0;
+                bool self = matches.Contains(e.Node);
                 if (self)
                     into.Add(e.Node);
                 bool children = Filter(self || IncludeResultNodesParentToSearchResult ? e.Node.Nodes : into, e.Children);

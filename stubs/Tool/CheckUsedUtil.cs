@@ -11,16 +11,24 @@ namespace Yukar.Tool
 {
     public static class CheckUsedUtil
     {
-        // Items that refer to any of the deleting items: sets through their motions, sprites
-        // through their graphics or frame sounds. They are added to outUsers and returned.
+        // Items that refer to any of the deleting items from outside: sets through their motions,
+        // sprites through their graphics or frame sounds. A sprite belongs to the first set that
+        // lists it, which is its holder and not a user. Users are added to outUsers and returned.
         public static IEnumerable<RomItem> checkUsed(List<RomItem> deleting, List<RomItem> outUsers)
         {
             var ids = new HashSet<Guid>(deleting.Select(x => x.guId));
+            var held = new HashSet<Guid>();
             var users = new List<RomItem>();
             foreach (var rom in CatalogManager.getSelf().catalog.getFullList().ToList())
             {
-                bool uses = rom is NSpriteSet set ? set.motions.Any(m => ids.Contains(m.sprite.getGuid()))
-                    : rom is NSprite sprite && (sprite.graphics.Any(ids.Contains) || sprite.timeline.Any(f => ids.Contains(f.se)));
+                bool uses = false;
+                if (rom is NSpriteSet set)
+                {
+                    foreach (var id in set.motions.Select(m => m.sprite.getGuid()).Distinct())
+                        uses |= !held.Add(id) && ids.Contains(id);
+                }
+                else if (rom is NSprite sprite)
+                    uses = sprite.graphics.Any(ids.Contains) || sprite.timeline.Any(f => ids.Contains(f.se));
                 if (uses)
                     users.Add(rom);
             }

@@ -54,9 +54,11 @@ namespace Yukar.Tool
         {
         }
 
-        // Panels here edit their rom directly, so there is nothing left to write back.
+        // Panels here edit their rom directly, so nothing is left to write back; what stays is
+        // telling the owner the rom was edited (its Apply button follows).
         public void reflectToRom()
         {
+            setToModified();
         }
 
         // Sets the roms shown; the plug-in only clears them (null) before hiding the panel.

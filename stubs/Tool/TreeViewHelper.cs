@@ -30,27 +30,28 @@ namespace Yukar.Tool
             Func<MultiSelectTreeView, TreeNode[]> getDragging, Delegate inUnused3)
         {
             tree.AllowDrop = true;
-            TreeNode[] dragging = null;
+            // The dragged nodes travel in the drag data.
+            Func<DragEventArgs, TreeNode[]> draggingOf = e => e.Data.GetData(typeof(TreeNode[])) as TreeNode[];
             tree.ItemDrag += (s, e) =>
             {
                 startDrag(tree);
-                dragging = getDragging(tree);
+                var dragging = getDragging(tree);
                 if (dragging != null && dragging.Length > 0)
-                    tree.DoDragDrop("nodes", DragDropEffects.Move);
-                dragging = null;
+                    tree.DoDragDrop(new DataObject(dragging), DragDropEffects.Move);
             };
             Func<DragEventArgs, TreeNode> targetOf = e => tree.GetNodeAt(tree.PointToClient(new Point(e.X, e.Y)));
-            Func<TreeNode, bool> canDrop = target =>
+            Func<TreeNode[], TreeNode, bool> canDrop = (dragging, target) =>
                 dragging != null && dragging.Length > 0 && tree.Nodes.Count > 0
-                && dragging.All(n => beforeDrop(target, n) == Availability.All && placeOf(tree, target ?? tree.Nodes[tree.Nodes.Count - 1], n) != null);
+                && dragging.All(n => n.TreeView == tree && beforeDrop(target, n) == Availability.All && placeOf(tree, target ?? tree.Nodes[tree.Nodes.Count - 1], n) != null);
             tree.DragOver += (s, e) =>
             {
-                e.Effect = canDrop(targetOf(e)) ? DragDropEffects.Move : DragDropEffects.None;
+                e.Effect = canDrop(draggingOf(e), targetOf(e)) ? DragDropEffects.Move : DragDropEffects.None;
             };
             tree.DragDrop += (s, e) =>
             {
+                var dragging = draggingOf(e);
                 var target = targetOf(e);
-                if (!canDrop(target))
+                if (!canDrop(dragging, target))
                     return;
                 target = target ?? tree.Nodes[tree.Nodes.Count - 1];
                 tree.BeginUpdate();

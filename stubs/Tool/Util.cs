@@ -46,24 +46,35 @@ namespace Yukar.Tool
                 table.Rows.Add(item.name, guid);
         }
 
+        // Saves the items, then the folders that hold them (so a restore puts them back in place).
         public static void SaveRomItems(Stream stream, RomItem[] items, bool inIncludeChildren)
         {
-            CatalogManager.getSelf().catalog.save(new List<RomItem>(items), stream);
+            var list = new List<RomItem>(items);
+            list.AddRange(items.Select(x => x.Parent).Where(x => x != null && !list.Contains(x)).Distinct());
+            CatalogManager.getSelf().catalog.save(list, stream);
         }
 
-        // Puts the items saved in the backup back into the catalog (same instances where they still
-        // exist, re-added where deleted) and deletes items of excludeTypes that the backup lacks,
-        // that is, items added since. The dictionary holds the backed-up instances.
+        // Puts the items saved in the backup back into the catalog (the backed-up instances, at
+        // their old positions, the dictionary keys) and deletes the items of excludeTypes that the
+        // backup lacks, that is, items added since.
         public static void restoreBackup(MemoryStream backup, Dictionary<int, RomItem> backupDic, Catalog catalog, Type[] excludeTypes, bool inRefresh)
         {
+            var list = catalog.getFullList();
+            foreach (var rom in backupDic.Values.Where(x => !list.Contains(x)))
+                catalog.addItem(rom, Catalog.OVERWRITE_RULES.ID);
             backup.Seek(0, SeekOrigin.Begin);
             catalog.load(backup, Catalog.OVERWRITE_RULES.OR_BACKUP_MODIFIED);
             var kept = new HashSet<Guid>(backupDic.Values.Select(x => x.guId));
-            var added = catalog.getFullList().Where(x => !kept.Contains(x.guId) && excludeTypes.Any(t => t.IsInstanceOfType(x))).ToList();
+            var added = list.Where(x => !kept.Contains(x.guId) && excludeTypes.Any(t => t.IsInstanceOfType(x))).ToList();
             foreach (var rom in added)
             {
                 catalog.deleteItem(rom, new Dictionary<string, int>(), false);
                 DeleteThumbnail(rom);
+            }
+            foreach (var pair in backupDic.OrderBy(x => x.Key))
+            {
+                list.Remove(pair.Value);
+                list.Insert(Math.Min(Math.Max(pair.Key, 0), list.Count), pair.Value);
             }
         }
 
