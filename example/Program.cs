@@ -119,6 +119,8 @@ namespace Example
                 var panel = new NSpriteSetEditPanel();
                 panel.editSettings.CurrentRom = SampleProject.motion;
                 result = def.ShowDialog(panel);
+                var settings = panel.editSettings;
+                Console.WriteLine("preview settings kept: scale " + settings.PreviewScale + ", loop " + settings.Loop + ", target " + settings.TargetEnabled);
             }
             else
             {
