@@ -1,6 +1,7 @@
 // Stand-ins for the host's styled WinForms controls (SBControl.SB*), which can't be had here: plain
 // WinForms controls, plus designer-init support for the tool strip and a press-and-hold repeat
 // event on the tool strip button.
+using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
@@ -84,6 +85,22 @@ namespace SBControl
 
     public class SBTrackBar : TrackBar
     {
+        // ValueChanged reports the user's scrubbing; a Value set by code to follow the frames
+        // shown raises none.
+        bool setting;
+
+        public new event EventHandler ValueChanged;
+
+        public SBTrackBar()
+        {
+            base.ValueChanged += (s, e) => { if (!setting) ValueChanged?.Invoke(this, e); };
+        }
+
+        public new int Value
+        {
+            get { return base.Value; }
+            set { setting = true; try { base.Value = value; } finally { setting = false; } }
+        }
     }
 
     public class SBTextBox : TextBox

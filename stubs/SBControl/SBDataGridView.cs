@@ -99,6 +99,36 @@ namespace SBControl
             base.OnMouseDown(e);
         }
 
+        // Mono's ClearSelection and DataGridViewCell.Selected raise no SelectionChanged; .NET
+        // raises it on each change, and the timeline's click handling relies on that.
+        string raisedSelection = "";
+
+        string selectionKey()
+        {
+            var key = new System.Text.StringBuilder();
+            foreach (DataGridViewCell cell in SelectedCells)
+                key.Append(cell.RowIndex).Append(',').Append(cell.ColumnIndex).Append(';');
+            return key.ToString();
+        }
+
+        void raiseSilentSelectionChange()
+        {
+            if (selectionKey() != raisedSelection)
+                OnSelectionChanged(EventArgs.Empty);
+        }
+
+        public new void ClearSelection()
+        {
+            base.ClearSelection();
+            raiseSilentSelectionChange();
+        }
+
+        protected override void OnSelectionChanged(EventArgs e)
+        {
+            raisedSelection = selectionKey();
+            base.OnSelectionChanged(e);
+        }
+
         // Mono's OnCellMouseClick fails for a header (it looks up the cell), so for headers the
         // handlers are called directly.
         static readonly object cellMouseClickKey = typeof(DataGridView).GetField("CellMouseClickEvent",
@@ -113,7 +143,15 @@ namespace SBControl
                     (Events[cellMouseClickKey] as DataGridViewCellMouseEventHandler)?.Invoke(this, e);
                 return;
             }
+            // Mono still reports the button as held while the release is handled; the click is
+            // raised once it is up, as on .NET, where handlers see no button held.
+            if (MouseButtons != MouseButtons.None && IsHandleCreated)
+            {
+                BeginInvoke((Action)(() => OnCellMouseClick(e)));
+                return;
+            }
             base.OnCellMouseClick(e);
+            raiseSilentSelectionChange();
             if (e.Button != MouseButtons.Left || e.RowIndex < 0 || e.ColumnIndex < 0 || e.RowIndex >= RowCount || e.ColumnIndex >= ColumnCount)
                 return;
             var cell = this[e.ColumnIndex, e.RowIndex];
