@@ -683,7 +683,8 @@ namespace EffectEditorPlugin
             }
             else
             {
-                if (rom.timeline.Count == 0)
+                // The last frame stays: the editor needs one.
+                if (rom.timeline.Count <= 1)
                 {
                     return;
                 }

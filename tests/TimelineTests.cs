@@ -123,6 +123,13 @@ namespace EffectEditorPlugin.Tests
                     t.Call("sbToolStripButton_addFrame_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Right));
                 Assert.Equal(new[] { 0, 10 }, t.Timings);
                 Assert.Equal(2, t.grid.ColumnCount);
+                // The one frame left stays: the editor needs a frame.
+                using (TestUtil.Answer(DialogResult.OK))
+                {
+                    t.Call("sbToolStripButton_addFrame_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Right));
+                    t.Call("sbToolStripButton_addFrame_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Right));
+                }
+                Assert.Equal(new[] { 0 }, t.Timings);
             }
         }
 
