@@ -369,6 +369,24 @@ namespace EffectEditorPlugin.Tests
     public class TimelineRuleTests
     {
         [Fact]
+        public void LayerCountStaysWithinOneAndThirtyTwoAndARemovedLayerLosesItsChanges()
+        {
+            using (var t = new TimelinePanel())
+            {
+                using (TestUtil.Answer(DialogResult.OK))
+                    t.Call("sbToolStripButton_addLayer_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Right));
+                Assert.Equal(1, t.rom.nodeNum);
+                Assert.DoesNotContain(t.rom.timeline.SelectMany(f => f.nodes), n => n.index >= 1);
+                t.Call("sbToolStripButton_addLayer_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Right));
+                Assert.Equal(1, t.rom.nodeNum);
+                for (int i = 0; i < 32; i++)
+                    t.Call("sbToolStripButton_addLayer_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Left));
+                Assert.Equal(32, t.rom.nodeNum);
+                Assert.Equal(5 + 32, t.grid.RowCount);
+            }
+        }
+
+        [Fact]
         public void AFinishedRenameIsNotAppliedAgainByLaterEdits()
         {
             using (var t = new TimelinePanel())
