@@ -18,6 +18,14 @@ namespace Yukar.Tool.Controls
 
         public EditorForm()
         {
+            // The tool's changes outside its panels turn Apply on through HaveChangedItem.
+            var poll = new Timer { Interval = 500, Enabled = true };
+            poll.Tick += (s, e) =>
+            {
+                if (ShowApplyButton && !EnableApplyButton && HaveChangedItem != null && HaveChangedItem())
+                    EnableApplyButton = true;
+            };
+            Disposed += (s, e) => poll.Dispose();
             minimizeButton.Click += (s, e) => WindowState = FormWindowState.Minimized;
             maximizeButton.Click += (s, e) => WindowState = WindowState == FormWindowState.Maximized ? FormWindowState.Normal : FormWindowState.Maximized;
             foreach (var b in new[] { minimizeButton, maximizeButton })

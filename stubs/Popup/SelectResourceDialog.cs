@@ -50,16 +50,16 @@ namespace Yukar.Tool.Popup
             ClientSize = new Size(320, 400);
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Right | AnchorStyles.Top, Location = new Point(152, 6) };
-            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Right | AnchorStyles.Top, Location = new Point(236, 6) };
-            import = new Button { Text = "Import...", Location = new Point(6, 6) };
+            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Right };
+            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
+            import = new Button { Text = "Import...", Dock = DockStyle.Left };
             import.Click += (s, e) =>
             {
                 using (var dlg = new OpenFileDialog())
                     if (dlg.ShowDialog(this) == DialogResult.OK)
                         importFile(dlg.FileName);
             };
-            var bottom = new Panel { Dock = DockStyle.Bottom, Height = 36 };
+            var bottom = new Panel { Dock = DockStyle.Bottom, Height = 36, Padding = new Padding(6) };
             bottom.Controls.AddRange(new Control[] { import, ok, cancel });
             Controls.Add(list);
             Controls.Add(bottom);

@@ -134,6 +134,62 @@ namespace SBControl
             Mark(node, true);
         }
 
+        // Mono starts a label edit as soon as a selected node is pressed. As on .NET, it starts
+        // only after a click on it that neither drags nor double-clicks.
+        bool pressing;
+        TreeNode editPending;
+        Timer editTimer;
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            editPending = null;
+            pressing = true;
+            try { base.OnMouseDown(e); }
+            finally { pressing = false; }
+        }
+
+        protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
+        {
+            if (pressing)
+            {
+                e.CancelEdit = true;
+                editPending = e.Node;
+                return;
+            }
+            base.OnBeforeLabelEdit(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (editPending == null || e.Clicks > 1)
+                return;
+            if (editTimer == null)
+            {
+                editTimer = new Timer { Interval = 500 };
+                editTimer.Tick += (s, a) =>
+                {
+                    editTimer.Stop();
+                    if (editPending != null && editPending == SelectedNode)
+                        editPending.BeginEdit();
+                    editPending = null;
+                };
+            }
+            editTimer.Start();
+        }
+
+        protected override void OnItemDrag(ItemDragEventArgs e)
+        {
+            editPending = null;
+            base.OnItemDrag(e);
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            editPending = null;
+            base.OnMouseDoubleClick(e);
+        }
+
         protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
         {
             // Only mouse clicks extend the selection; selection set by code is single.
