@@ -604,6 +604,7 @@ namespace EffectEditorPlugin
                 toolStripMenuItem_pasteInsertLayer.Visible =
                 ToolStripMenuItem_deleteLayer.Visible =
                 ToolStripMenuItem_insertLayer.Visible =
+                ToolStripMenuItem_insertMaskLayer.Visible =
                 toolStripMenuItem_upLayer.Visible =
                 toolStripMenuItem_downLayer.Visible = forLayer;
 

@@ -277,9 +277,17 @@ namespace EffectEditorPlugin.Tests
             TestUtil.Call(panel, "showContextMenu", grid, Point.Empty, -1, Body);
             var menu = TestUtil.Get<ContextMenuStrip>(panel, "contextMenuStrip_dataGrid");
             bool paste = On("toolStripMenuItem_pasteLayer"), insert = On("toolStripMenuItem_pasteInsertLayer");
+            var mask = TestUtil.Get<ToolStripItem>(panel, "ToolStripMenuItem_insertMaskLayer");
+            bool maskOnLayer = mask.Available;
             menu.Close();
             Assert.True(paste);
             Assert.False(insert);
+            // Inserting a mask layer is offered on a layer only, not in the key-frame menu.
+            TestUtil.Call(panel, "showContextMenu", grid, Point.Empty, 1, -1);
+            bool maskOnFrame = mask.Available;
+            menu.Close();
+            Assert.True(maskOnLayer);
+            Assert.False(maskOnFrame);
         }
 
         // Frame rules: a cut copies before removing; the only frame is cleared, never removed.
