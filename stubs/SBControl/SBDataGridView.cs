@@ -96,6 +96,10 @@ namespace SBControl
         protected override void OnMouseDown(MouseEventArgs e)
         {
             headerClicked = rowHeaderDoubleClicked = false;
+            // Mono loses the keyboard focus when a combo's list or an editing box closes, and a
+            // click then does not give it back (keys went nowhere); on .NET a click focuses the grid.
+            if (!ContainsFocus)
+                Focus();
             base.OnMouseDown(e);
         }
 
@@ -194,6 +198,16 @@ namespace SBControl
             }
         }
 
+        // Mono asks the current cell whether a key starts editing on key releases too (releasing
+        // Ctrl+Z after an undo opened the new current cell for editing); .NET asks on presses only.
+        internal bool keyPressed;
+
+        protected override bool ProcessKeyEventArgs(ref Message m)
+        {
+            keyPressed = m.Msg == 0x100 || m.Msg == 0x102;
+            return base.ProcessKeyEventArgs(ref m);
+        }
+
         /// <summary>True while a value is being changed by dragging; this grid has no drag editing.</summary>
         public bool IsDragChangeValue { get; protected set; }
 
@@ -227,6 +241,12 @@ namespace SBControl
                     value = value is string ? (object)c.ToString(CultureInfo.InvariantCulture) : Convert.ChangeType(c, value.GetType(), CultureInfo.InvariantCulture);
             }
             return base.SetValue(rowIndex, value);
+        }
+
+        // As on .NET, neither a key release nor a key with Ctrl or Alt starts editing.
+        public override bool KeyEntersEditMode(KeyEventArgs e)
+        {
+            return (DataGridView as SBDataGridView)?.keyPressed != false && !e.Control && !e.Alt && base.KeyEntersEditMode(e);
         }
 
         public override object Clone()
