@@ -9,35 +9,20 @@ using Yukar.Tool.Controls;
 namespace EffectEditorPlugin.Tests
 {
     /// <summary>An EffectEditPanel on the sample motion in a shown form, with its preview.</summary>
-    sealed class PreviewPanel : IDisposable
+    sealed class PreviewPanel : PanelFixture
     {
-        public readonly Form form = new Form { Size = new Size(1200, 800) };
-        public readonly EffectEditPanel panel;
-        public readonly NSprite rom;
         public readonly EffectPreviewControl preview;
         public readonly DataGridView grid;
         public readonly TrackBar bar;
 
-        public PreviewPanel()
+        public PreviewPanel() : base(null)
         {
-            TestUtil.NewProject();
-            rom = Example.SampleProject.motion;
-            panel = new EffectEditPanel(rom) { Dock = DockStyle.Fill };
-            form.Controls.Add(panel);
-            form.Show();
-            TestUtil.Pump(200);
             preview = TestUtil.Get<EffectPreviewControl>(panel, "effectPreviewControl");
             grid = TestUtil.Get<DataGridView>(panel, "dataGridView_timeline");
             bar = TestUtil.Get<TrackBar>(panel, "sbTrackBar_playTime");
         }
 
         public T Get<T>(string name) => TestUtil.Get<T>(panel, name);
-
-        public void Call(string name, params object[] args)
-        {
-            TestUtil.Call(panel, name, args);
-            TestUtil.Pump();
-        }
 
         public void Click(string button)
         {
@@ -84,12 +69,6 @@ namespace EffectEditorPlugin.Tests
         {
             TestUtil.Call(preview, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 10, 10, delta));
             TestUtil.Pump();
-        }
-
-        public void Dispose()
-        {
-            form.Close();
-            form.Dispose();
         }
     }
 

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
+using Yukar.Common.Resource;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -87,6 +89,36 @@ namespace EffectEditorPlugin.Tests
         {
             var end = DateTime.Now.AddMilliseconds(ms);
             do { Application.DoEvents(); System.Threading.Thread.Sleep(5); } while (DateTime.Now < end);
+        }
+    }
+
+    /// <summary>An EffectEditPanel on the sample motion in a shown form, driven through its handlers.</summary>
+    class PanelFixture : IDisposable
+    {
+        public readonly Form form = new Form { Size = new Size(1200, 800) };
+        public readonly EffectEditPanel panel;
+        public readonly NSprite rom;
+
+        public PanelFixture(string tagPrefix)
+        {
+            TestUtil.NewProject();
+            rom = Example.SampleProject.motion;
+            panel = new EffectEditPanel(rom, tagPrefix) { Dock = DockStyle.Fill };
+            form.Controls.Add(panel);
+            form.Show();
+            TestUtil.Pump(200);
+        }
+
+        public void Call(string name, params object[] args)
+        {
+            TestUtil.Call(panel, name, args);
+            TestUtil.Pump();
+        }
+
+        public void Dispose()
+        {
+            form.Close();
+            form.Dispose();
         }
     }
 }

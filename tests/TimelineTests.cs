@@ -10,29 +10,14 @@ using static Yukar.Common.Resource.NSprite;
 namespace EffectEditorPlugin.Tests
 {
     /// <summary>An EffectEditPanel on the sample motion in a shown form, as SpriteEdit joins it.</summary>
-    sealed class TimelinePanel : IDisposable
+    sealed class TimelinePanel : PanelFixture
     {
-        public readonly Form form = new Form { Size = new Size(1200, 800) };
-        public readonly EffectEditPanel panel;
-        public readonly NSprite rom;
         public readonly PropertyGridPanel grid, props;
 
-        public TimelinePanel()
+        public TimelinePanel() : base("SpriteEdit_")
         {
-            TestUtil.NewProject();
-            rom = Example.SampleProject.motion;
-            panel = new EffectEditPanel(rom, "SpriteEdit_") { Dock = DockStyle.Fill };
-            form.Controls.Add(panel);
-            form.Show();
-            TestUtil.Pump(200);
             grid = TestUtil.Get<PropertyGridPanel>(panel, "dataGridView_timeline");
             props = TestUtil.Get<PropertyGridPanel>(panel, "dataGridView_Properties");
-        }
-
-        public void Call(string name, params object[] args)
-        {
-            TestUtil.Call(panel, name, args);
-            TestUtil.Pump();
         }
 
         public static MouseEventArgs Mouse(MouseButtons b) => new MouseEventArgs(b, 1, 0, 0, 0);
@@ -74,12 +59,6 @@ namespace EffectEditorPlugin.Tests
         public string Cell(int row, int col) => grid.Rows[row].Cells[col].Value?.ToString();
         public string Header(int row) => grid.Rows[row].HeaderCell.Value as string;
         public int[] Timings => rom.timeline.Select(f => f.timing).ToArray();
-
-        public void Dispose()
-        {
-            form.Close();
-            form.Dispose();
-        }
     }
 
     public class TimelineJobTests
