@@ -144,6 +144,20 @@ namespace EffectEditorPlugin.Tests
             Assert.Equal(4, Frames);
         }
 
+        // Closing with a layer row selected (as a click on its header leaves it) closes cleanly.
+        [Fact]
+        public void OkWithALayerRowSelectedCloses()
+        {
+            var result = Open(edit =>
+            {
+                var grid = TestUtil.Get<DataGridView>(Panel(edit), "dataGridView_timeline");
+                grid.ClearSelection();
+                grid.Rows[5].Selected = true;
+                Press(edit, "okButton");
+            });
+            Assert.Equal(DialogResult.OK, result);
+        }
+
         // Cancel after Apply and more edits: back to the applied data, reported as OK so the
         // caller reloads it.
         [Fact]

@@ -127,8 +127,20 @@ namespace SBControl
             raiseSilentSelectionChange();
         }
 
+        // Mono's Dispose clears the selection and so raises SelectionChanged while the owner is
+        // being torn down; .NET's raises none once disposal has begun.
+        bool disposeBegun;
+
+        protected override void Dispose(bool disposing)
+        {
+            disposeBegun = true;
+            base.Dispose(disposing);
+        }
+
         protected override void OnSelectionChanged(EventArgs e)
         {
+            if (disposeBegun)
+                return;
             raisedSelection = selectionKey();
             base.OnSelectionChanged(e);
         }
