@@ -4,6 +4,7 @@
 // fills the rest whatever its child order. A modal one closes as on .NET (see DialogResult).
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace SBControl
@@ -130,6 +131,14 @@ namespace SBControl
         {
             if (!Modal && DialogResult != DialogResult.None)
                 Close();
+        }
+
+        // The bar comes after the content, which derived forms add later, in the focus order, so
+        // the dialog opens with the focus in the editor and its keys (Space plays) press no button.
+        protected override void OnLoad(EventArgs e)
+        {
+            buttonBar.TabIndex = Controls.Cast<Control>().Max(c => c.TabIndex) + 1;
+            base.OnLoad(e);
         }
 
         public Image CaptionImage
