@@ -36,7 +36,9 @@ namespace Yukar.Tool.Controls
         bool playing;
 
         Action<int, int> dragListener;
-        Point lastMouse;
+        // The drag is reported in sprite units: the press point and the units reported since, so
+        // the remainder of a division by the scale is kept and a slow drag still moves.
+        Point pressMouse, reportedUnits;
         // Images by path (textures, target, background); null = the file could not be loaded.
         Dictionary<string, Image> images = new Dictionary<string, Image>();
 
@@ -378,18 +380,21 @@ namespace Yukar.Tool.Controls
         {
             base.OnMouseDown(e);
             Focus();
-            lastMouse = e.Location;
+            pressMouse = e.Location;
+            reportedUnits = Point.Empty;
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (e.Button != MouseButtons.Left)
+            // At scale 0 nothing is drawn, so there is nothing to drag.
+            if (e.Button != MouseButtons.Left || scale <= 0)
             {
                 return;
             }
-            int dx = e.X - lastMouse.X, dy = e.Y - lastMouse.Y;
-            lastMouse = e.Location;
+            var units = new Point((int)((e.X - pressMouse.X) / scale), (int)((e.Y - pressMouse.Y) / scale));
+            int dx = units.X - reportedUnits.X, dy = units.Y - reportedUnits.Y;
+            reportedUnits = units;
             if (dx != 0 || dy != 0)
             {
                 dragListener?.Invoke(dx, dy);
