@@ -618,6 +618,12 @@ namespace EffectEditorPlugin {
             reflectToRom();
             reflectFromRom();
             reflectToPreview(true);
+            // The shown cell's properties are read from the shifted rom again, as after a drag,
+            // so the next edit does not write the old position back.
+            if (dataGridView_timeline.SelectedCells.Count == 1) {
+                var cell = dataGridView_timeline.SelectedCells[0];
+                dataGridView_timeline_CellContentClick(null, new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex));
+            }
         }
 
         private void dataGridView_timeline_Scroll(object sender, ScrollEventArgs e) {

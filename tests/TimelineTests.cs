@@ -319,11 +319,15 @@ namespace EffectEditorPlugin.Tests
         {
             using (var t = new TimelinePanel())
             {
+                t.Select(6, 1);
                 TestUtil.Get<NumericUpDown>(t.panel, "sbNumericUpDown_unit").Value = 5;
                 t.Call("sbButton_shiftRight_Click", null, EventArgs.Empty);
                 t.Call("sbButton_shiftUp_Click", null, EventArgs.Empty);
                 Assert.Equal(new[] { "5,-5", "25,-15", "45,-25" }, t.rom.timeline.Select(f => f.getNode(0, false).pos).Select(p => p.x + "," + p.y));
                 Assert.Null(t.rom.timeline[0].getNode(1, false).pos);
+                Assert.Contains("25,-15,0", t.Cell(6, 1));
+                // An edit of the shown cell afterwards keeps the shifted position.
+                PickType(t, "RotateDefType", 1);
                 Assert.Contains("25,-15,0", t.Cell(6, 1));
             }
         }
