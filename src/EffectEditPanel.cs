@@ -716,7 +716,7 @@ namespace EffectEditorPlugin
                         if (!isClipboad) doCopy();
                         break;
                     case Keys.V:// paste
-                        if (!isClipboad) doPaste(isFrame);
+                        if (!isClipboad && sbToolStripButton_paste.Enabled) doPaste(isFrame);
                         break;
                     case Keys.X:// cut
                         if (!isClipboad)

@@ -113,6 +113,23 @@ namespace EffectEditorPlugin.Tests
             Assert.Equal(90, Node(2, 1).rotate.angle);
         }
 
+        // Ctrl+V on a selected column pastes only where the Paste button is on: not with nothing
+        // copied, nor a copied layer cell into the column's rows.
+        [Fact]
+        public void CtrlVOnAColumnPastesOnlyWherePasteIsOn()
+        {
+            Open();
+            Click(1, -1);
+            Key(Keys.V);
+            Click(0, Body);
+            Key(Keys.C);
+            Click(1, -1);
+            Assert.False(On("sbToolStripButton_paste"));
+            Key(Keys.V);
+            Assert.Equal(20, PosX(1, 0));
+            Assert.Null(rom.timeline[1].screenFlash);
+        }
+
         // Job 2: whole frames.
         [Fact]
         public void FramePasteInsertMakesRoomAndDeleteClosesTheGap()
