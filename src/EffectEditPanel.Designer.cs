@@ -515,6 +515,7 @@ namespace EffectEditorPlugin
             this.dataGridView_Properties.AllowUserToDeleteRows = false;
             this.dataGridView_Properties.AllowUserToResizeRows = false;
             this.dataGridView_Properties.BackgroundColor = System.Drawing.SystemColors.Control;
+            this.dataGridView_Properties.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this.dataGridView_Properties.ColumnHeadersVisible = false;
             this.dataGridView_Properties.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.Column1,
