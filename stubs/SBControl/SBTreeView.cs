@@ -136,7 +136,7 @@ namespace SBControl
 
         // Mono starts a label edit as soon as a selected node is pressed. As on .NET, it starts
         // only after a click on it that neither drags nor double-clicks.
-        bool pressing;
+        bool pressing, pressSelect;
         TreeNode editPending;
         Timer editTimer;
 
@@ -146,6 +146,15 @@ namespace SBControl
             pressing = true;
             try { base.OnMouseDown(e); }
             finally { pressing = false; }
+            // Mono selects on the release; a multi-select tree selects the node pressed, so a drag
+            // that starts on a node that isn't selected moves that node.
+            var pressed = GetNodeAt(e.Location);
+            if (e.Button == MouseButtons.Left && pressed != null && !SelectedNodes.Contains(pressed))
+            {
+                pressSelect = true;
+                try { SelectedNode = pressed; }
+                finally { pressSelect = false; }
+            }
         }
 
         protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
@@ -192,8 +201,10 @@ namespace SBControl
 
         protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
         {
+            if (filtering)
+                return;
             // Only mouse clicks extend the selection; selection set by code is single.
-            selectKeys = e.Action == TreeViewAction.ByMouse ? ModifierKeys : Keys.None;
+            selectKeys = e.Action == TreeViewAction.ByMouse || pressSelect ? ModifierKeys : Keys.None;
             if ((selectKeys & Keys.Control) != 0 && SelectedNodes.Contains(e.Node) && SelectedNodes.Count > 1)
             {
                 // Ctrl+click on a selected node drops it and keeps the current node.
@@ -207,6 +218,8 @@ namespace SBControl
 
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
+            if (filtering)
+                return;
             if (e.Node != null)
             {
                 if ((selectKeys & Keys.Shift) != 0 && anchor != null && anchor.TreeView == this)
@@ -301,11 +314,20 @@ namespace SBControl
             }
         }
 
+        // Mono moves the selection to another node while the nodes are cleared; the selection
+        // is kept over a filter instead, and no selection events are raised meanwhile.
+        bool filtering;
+
         void ApplySearch()
         {
-            // The full tree is taken again when the shown one was changed since the last filter.
-            if (fullTree == null || !ParseAllNodes().SequenceEqual(shownNodes))
+            var selected = SelectedNode;
+            filtering = true;
+            // Without a filter the shown tree is the whole. Under one, the edits made to the shown
+            // nodes since are merged into the whole, where the hidden nodes keep their places.
+            if (fullTree == null)
                 fullTree = Capture(Nodes);
+            else if (!ParseAllNodes().SequenceEqual(shownNodes))
+                fullTree = Merge(fullTree, Nodes, Flatten(fullTree).ToDictionary(e => e.Node), new HashSet<TreeNode>(shownNodes));
             BeginUpdate();
             Nodes.Clear();
             Detach(fullTree);
@@ -326,11 +348,44 @@ namespace SBControl
             }
             base.EndUpdate();
             shownNodes = ParseAllNodes().ToList();
-            foreach (var n in SelectedNodes.Where(n => n.TreeView != this).ToList())
+            // Hidden nodes leave the selection, and the change is raised so the owner follows it.
+            var hidden = SelectedNodes.Where(n => !shownNodes.Contains(n)).ToList();
+            foreach (var n in hidden)
             {
                 SelectedNodes.Remove(n);
                 Mark(n, false);
             }
+            SelectedNode = selected != null && shownNodes.Contains(selected) ? selected : SelectedNodes.FirstOrDefault();
+            filtering = false;
+            if (hidden.Count > 0)
+                base.OnAfterSelect(new TreeViewEventArgs(SelectedNode));
+        }
+
+        static IEnumerable<Entry> Flatten(List<Entry> entries)
+        {
+            return entries.SelectMany(e => new[] { e }.Concat(Flatten(e.Children)));
+        }
+
+        // The shown nodes in their current order, each with its merged children, and the hidden
+        // entries of the old level put back after the node that came before them.
+        static List<Entry> Merge(List<Entry> old, TreeNodeCollection shown, Dictionary<TreeNode, Entry> oldEntries, HashSet<TreeNode> wasShown)
+        {
+            Entry was;
+            var merged = shown.Cast<TreeNode>().Select(n => new Entry
+            {
+                Node = n,
+                Children = Merge(oldEntries.TryGetValue(n, out was) ? was.Children : new List<Entry>(), n.Nodes, oldEntries, wasShown)
+            }).ToList();
+            int at = 0;
+            foreach (var e in old)
+            {
+                int i = merged.FindIndex(m => m.Node == e.Node);
+                if (!wasShown.Contains(e.Node))
+                    merged.Insert(at++, e);
+                else if (i >= 0)
+                    at = i + 1;
+            }
+            return merged;
         }
 
         static List<Entry> Capture(TreeNodeCollection nodes)
