@@ -30,10 +30,6 @@ namespace EffectEditorPlugin.Tests
 
         public void Dispose()
         {
-            // Disposing the grids fires selection changes into the panel; it is told it is loading
-            // so they don't rebuild the property rows being torn down.
-            if (panel != null && !panel.IsDisposed)
-                TestUtil.Set(panel, "loading", true);
             form.Dispose();
         }
 

@@ -46,16 +46,6 @@ namespace EffectEditorPlugin.Tests
             throw new MissingMemberException(target.GetType().Name, name);
         }
 
-        public static void Set(object target, string name, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, All);
-                if (field != null) { field.SetValue(target, value); return; }
-            }
-            throw new MissingMemberException(target.GetType().Name, name);
-        }
-
         /// <summary>
         /// Answers the modal windows that open while this is in force: each new form is handed to
         /// answer, which closes it (for example by setting its DialogResult). Dispose to stop.
