@@ -49,6 +49,7 @@ namespace SBControl
         {
             public TreeNode Node;
             public List<Entry> Children;
+            public bool Expanded;
         }
 
         Dictionary<Guid, bool> expandState = new Dictionary<Guid, bool>();
@@ -137,7 +138,7 @@ namespace SBControl
         // Mono starts a label edit as soon as a selected node is pressed. As on .NET, it starts
         // only after a click on it that neither drags nor double-clicks.
         bool pressing, pressSelect;
-        TreeNode editPending;
+        TreeNode editPending, pressHandled;
         Timer editTimer;
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -147,14 +148,33 @@ namespace SBControl
             try { base.OnMouseDown(e); }
             finally { pressing = false; }
             // Mono selects on the release; a multi-select tree selects the node pressed, so a drag
-            // that starts on a node that isn't selected moves that node.
+            // that starts on a node that isn't selected moves that node, and Ctrl+press on a
+            // selected node drops it. Mono's release then selects the node pressed again, which is
+            // passed over, so one Ctrl+click toggles the node once.
             var pressed = GetNodeAt(e.Location);
-            if (e.Button == MouseButtons.Left && pressed != null && !SelectedNodes.Contains(pressed))
+            pressHandled = null;
+            if (e.Button != MouseButtons.Left || pressed == null)
+                return;
+            if (!SelectedNodes.Contains(pressed))
+                SelectOnPress(pressed);
+            else if ((ModifierKeys & Keys.Control) != 0 && SelectedNodes.Count > 1)
             {
-                pressSelect = true;
-                try { SelectedNode = pressed; }
-                finally { pressSelect = false; }
+                SelectedNodes.Remove(pressed);
+                Mark(pressed, false);
+                // The current node moves to one still selected, as Mono draws the current node selected.
+                if (SelectedNode == pressed)
+                    SelectOnPress(SelectedNodes.Last());
             }
+            else
+                return;
+            pressHandled = pressed;
+        }
+
+        void SelectOnPress(TreeNode node)
+        {
+            pressSelect = true;
+            try { SelectedNode = node; }
+            finally { pressSelect = false; }
         }
 
         protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
@@ -205,11 +225,9 @@ namespace SBControl
                 return;
             // Only mouse clicks extend the selection; selection set by code is single.
             selectKeys = e.Action == TreeViewAction.ByMouse || pressSelect ? ModifierKeys : Keys.None;
-            if ((selectKeys & Keys.Control) != 0 && SelectedNodes.Contains(e.Node) && SelectedNodes.Count > 1)
+            if (e.Action == TreeViewAction.ByMouse && e.Node == pressHandled)
             {
-                // Ctrl+click on a selected node drops it and keeps the current node.
-                SelectedNodes.Remove(e.Node);
-                Mark(e.Node, false);
+                pressHandled = null;
                 e.Cancel = true;
                 return;
             }
@@ -334,6 +352,13 @@ namespace SBControl
             Restore(Nodes, fullTree);
             if (searchText.Length == 0)
             {
+                // Mono collapses a removed node that is selected; the nodes get back the expanded
+                // state they had before the filter.
+                foreach (var e in Flatten(fullTree))
+                    if (e.Expanded)
+                        e.Node.Expand();
+                    else
+                        e.Node.Collapse();
                 fullTree = null;
             }
             else
@@ -374,7 +399,8 @@ namespace SBControl
             var merged = shown.Cast<TreeNode>().Select(n => new Entry
             {
                 Node = n,
-                Children = Merge(oldEntries.TryGetValue(n, out was) ? was.Children : new List<Entry>(), n.Nodes, oldEntries, wasShown)
+                Children = Merge(oldEntries.TryGetValue(n, out was) ? was.Children : new List<Entry>(), n.Nodes, oldEntries, wasShown),
+                Expanded = was != null ? was.Expanded : n.IsExpanded
             }).ToList();
             int at = 0;
             foreach (var e in old)
@@ -390,7 +416,7 @@ namespace SBControl
 
         static List<Entry> Capture(TreeNodeCollection nodes)
         {
-            return nodes.Cast<TreeNode>().Select(n => new Entry { Node = n, Children = Capture(n.Nodes) }).ToList();
+            return nodes.Cast<TreeNode>().Select(n => new Entry { Node = n, Children = Capture(n.Nodes), Expanded = n.IsExpanded }).ToList();
         }
 
         static void Detach(List<Entry> entries)
