@@ -210,6 +210,31 @@ namespace Yukar.Tool.Controls
             }
         }
 
+        // Mono scrolls on a keyboard move when the row's index, hidden rows counted, passes the
+        // number of rows shown. As on .NET, while all the visible rows fit (no scroll bar) the
+        // first row stays at the top.
+        static readonly FieldInfo firstRowIndex = typeof(DataGridView).GetField("first_row_index", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        protected override void OnScroll(ScrollEventArgs e)
+        {
+            if (!VerticalScrollBar.Visible && firstRowIndex != null && (int)firstRowIndex.GetValue(this) != 0)
+            {
+                firstRowIndex.SetValue(this, 0);
+                Invalidate();
+            }
+            base.OnScroll(e);
+        }
+
+        // Mono's Tab onto a hidden row clears the current cell and keeps the key; as on .NET, Tab
+        // past the last visible cell moves on to the next control.
+        protected override bool ProcessDataGridViewKey(KeyEventArgs e)
+        {
+            if (e.KeyData == Keys.Tab && CurrentCell != null && CurrentCell.ColumnIndex == ColumnCount - 1
+                && !Enumerable.Range(CurrentCell.RowIndex + 1, RowCount - CurrentCell.RowIndex - 1).Any(i => Rows[i].Visible))
+                return false;
+            return base.ProcessDataGridViewKey(e);
+        }
+
         public void SetReadOnlyValue(int row, int col, bool readOnly)
         {
             var cell = Rows[row].Cells[col];
