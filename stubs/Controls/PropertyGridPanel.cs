@@ -230,7 +230,7 @@ namespace Yukar.Tool.Controls
         protected override bool ProcessDataGridViewKey(KeyEventArgs e)
         {
             if (e.KeyData == Keys.Tab && CurrentCell != null && CurrentCell.ColumnIndex == ColumnCount - 1
-                && !Enumerable.Range(CurrentCell.RowIndex + 1, RowCount - CurrentCell.RowIndex - 1).Any(i => Rows[i].Visible))
+                && Rows.GetNextRow(CurrentCell.RowIndex, DataGridViewElementStates.Visible) == -1)
                 return false;
             return base.ProcessDataGridViewKey(e);
         }
