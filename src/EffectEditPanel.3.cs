@@ -1097,6 +1097,7 @@ namespace EffectEditorPlugin
                                         // scratch node so the stream stays aligned with the next
                                         // entry.
                                         recentNode.load(br);
+                                        Util.readGuid(br);
                                     }
                                 }
                                 // Counted for every layer entry, empty or not, so the row limit

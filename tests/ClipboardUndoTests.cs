@@ -264,6 +264,25 @@ namespace EffectEditorPlugin.Tests
             Assert.Single(other.timeline);
         }
 
+        // Block rows that fall outside a narrower target are read past, so the next column's
+        // cells still paste as copied.
+        [Fact]
+        public void BlockRowsOutsideTheTargetAreSkippedAndTheNextColumnStillPastes()
+        {
+            Example.SampleProject.motion.timeline[1].getNode(1, true).rotate = new RotateDef { angle = 45 };
+            Open();
+            Click(0, Spark);
+            Extend(1, Spark);
+            Extend(0, Body);
+            Extend(1, Body);
+            Key(Keys.C);
+            Click(1, Spark);
+            Extend(2, Spark);
+            Key(Keys.V);
+            Assert.Equal(new[] { 0, 45 }, new[] { Node(1, 1).rotate.angle, Node(2, 1).rotate.angle });
+            Assert.Equal(new int?[] { 20, 40 }, new[] { PosX(1, 0), PosX(2, 0) });
+        }
+
         // Paste is on only where the copied kind fits the selection.
         [Fact]
         public void PasteIsOfferedOnlyWhereTheCopiedKindFits()
