@@ -720,10 +720,14 @@ namespace EffectEditorPlugin
         private void sbToolStripButton_addLayer_MouseDown(object sender, MouseEventArgs e)
         {
             sbTextBox_rename_Leave(null, null);
-            // Left click adds a layer and right click removes the last one. The count stays
-            // between 1 and 32.
+            // Left click adds a layer and right click removes the last one; other buttons do
+            // nothing. The count stays between 1 and 32.
             int newNodeNum = rom.nodeNum + (e.Button == MouseButtons.Left ? 1 : -1);
             if (newNodeNum <= 0 || newNodeNum > 32)
+            {
+                return;
+            }
+            if (e.Button != MouseButtons.Left && e.Button != MouseButtons.Right)
             {
                 return;
             }

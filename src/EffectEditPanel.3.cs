@@ -32,9 +32,9 @@ namespace EffectEditorPlugin
             {
                 return;
             }
-            // A right click passes the range check but then returns, so no layer is ever removed
-            // here.
-            if (e.Button == System.Windows.Forms.MouseButtons.Right)
+            // Any other button passes the range check but then returns, so no layer is ever
+            // removed here.
+            if (e.Button != System.Windows.Forms.MouseButtons.Left)
             {
                 return;
             }

@@ -356,6 +356,11 @@ namespace EffectEditorPlugin.Tests
         {
             using (var t = new TimelinePanel())
             {
+                // Other buttons add or remove nothing.
+                t.Call("sbToolStripButton_addLayer_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Middle));
+                t.Call("sbToolStripButton_addMask_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Middle));
+                Assert.Equal(2, t.rom.nodeNum);
+                Assert.Equal(7, t.grid.RowCount);
                 using (TestUtil.Answer(DialogResult.OK))
                     t.Call("sbToolStripButton_addLayer_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Right));
                 Assert.Equal(1, t.rom.nodeNum);
