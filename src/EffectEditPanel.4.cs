@@ -668,23 +668,27 @@ namespace EffectEditorPlugin
                     y = 0;
                 }
 
-                // Arrange value if it's out of range.
+                // Arrange value if it's out of range. FIXED gives cell sizes, so its cell counts
+                // come from the image size.
+                bool bySize = texture.slice == Yukar.Common.Resource.Texture.Slice.FIXED;
+                int cellsX = bySize ? image.Width / hSlice : texture.hsliceParam;
+                int cellsY = bySize ? image.Height / vSlice : texture.vsliceParam;
                 if (x < 0)
                 {
                     x = 0;
                 }
-                else if (texture.hsliceParam <= x)
+                else if (cellsX <= x)
                 {
-                    x = texture.hsliceParam - 1;
+                    x = cellsX - 1;
                 }
 
                 if (y < 0)
                 {
                     y = 0;
                 }
-                else if (texture.vsliceParam <= y)
+                else if (cellsY <= y)
                 {
-                    y = texture.vsliceParam - 1;
+                    y = cellsY - 1;
                 }
 
                 // Update view's value.

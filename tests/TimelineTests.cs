@@ -245,6 +245,12 @@ namespace EffectEditorPlugin.Tests
                 t.Call("pictureBox_image_MouseClick", box, new MouseEventArgs(MouseButtons.Left, 1, ox + (int)(48 * scale), oy + (int)(48 * scale), 0));
                 Assert.Equal(new[] { 1, 1 }, new[] { body().cell.srcX, body().cell.srcY });
                 Assert.Contains("sheet,1,1", t.Cell(6, 1));
+                // Cut by size in pixels (8: 16 x 8 cells), the cells are counted from the image.
+                Example.SampleProject.texture.slice = Texture.Slice.FIXED;
+                Example.SampleProject.texture.hsliceParam = Example.SampleProject.texture.vsliceParam = 8;
+                t.Select(6, 1);
+                t.Call("pictureBox_image_MouseClick", box, new MouseEventArgs(MouseButtons.Left, 1, ox + (int)(100 * scale), oy + (int)(52 * scale), 0));
+                Assert.Equal(new[] { 12, 6 }, new[] { body().cell.srcX, body().cell.srcY });
 
                 // A cell with no change of its own shows what earlier frames leave in force.
                 t.Select(5, 1);
