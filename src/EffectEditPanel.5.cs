@@ -312,8 +312,9 @@ namespace EffectEditorPlugin {
                 }
 
                 // The moved node is reinserted before the first node whose index is above the old
-                // index. This keeps each frame's node list in ascending index order.
-                int _insertIndex = 0;
+                // index, or at the end when none is. This keeps each frame's node list in
+                // ascending index order.
+                int _insertIndex = f.nodes.Count;
                 for (int i_ = 0; i_ < f.nodes.Count; i_++) {
                     if (f.nodes[i_].index > _tmpnodeIndex) {
                         _insertIndex = i_;
@@ -362,8 +363,9 @@ namespace EffectEditorPlugin {
                         f_.index += 1;
                     }
                 }
+                // The moved node goes just after the last node whose index is below the old index.
                 int _insertIndex = 0;
-                for (int i_ = 0; i_ < f.nodes.Count; i_++) {
+                for (int i_ = f.nodes.Count - 1; i_ >= 0; i_--) {
                     if (f.nodes[i_].index < _tmpnodeIndex) {
                         _insertIndex = i_ + 1;
                         break;

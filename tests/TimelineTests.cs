@@ -381,6 +381,26 @@ namespace EffectEditorPlugin.Tests
         }
 
         [Fact]
+        public void MovingALayerKeepsEachFramesNodesInIndexOrder()
+        {
+            using (var t = new TimelinePanel())
+            {
+                t.Call("sbToolStripButton_addLayer_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Left));
+                t.Call("sbToolStripButton_addLayer_MouseDown", null, TimelinePanel.Mouse(MouseButtons.Left));
+                for (byte i = 2; i < 4; i++)
+                    t.rom.timeline[0].getNode(i, true).rotate = new RotateDef { angle = i };
+                // Layer 2 (row 6) moves up to the top, then back down.
+                t.HeaderClick(6);
+                t.Call("dataGridView_timeline_KeyDown", t.grid, new KeyEventArgs(Keys.OemMinus));
+                Assert.Equal(new byte[] { 0, 1, 2, 3 }, t.rom.timeline[0].nodes.Select(n => n.index));
+                Assert.Equal(2, t.rom.timeline[0].getNode(3, false).rotate.angle);
+                t.Call("dataGridView_timeline_KeyDown", t.grid, new KeyEventArgs(Keys.Oemplus));
+                Assert.Equal(new byte[] { 0, 1, 2, 3 }, t.rom.timeline[0].nodes.Select(n => n.index));
+                Assert.Equal(2, t.rom.timeline[0].getNode(2, false).rotate.angle);
+            }
+        }
+
+        [Fact]
         public void AFinishedRenameIsNotAppliedAgainByLaterEdits()
         {
             using (var t = new TimelinePanel())
