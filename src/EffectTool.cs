@@ -1260,7 +1260,8 @@ namespace EffectEditorPlugin
                         else
                         {
                             folderParent.Childs.Insert(childAddIndex, spriteSet);
-
+                            folderParent.UpdateChildIds();
+                            spriteSet.Parent = folderParent;
                         }
                         // The tree node uses pasteIndex, the node index + 1, while the model uses
                         // childAddIndex. The two differ when sets sit in nested folders.

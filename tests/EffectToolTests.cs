@@ -373,6 +373,8 @@ namespace EffectEditorPlugin.Tests
             Select("Slash effect");
             Duplicate();
             Assert.Equal(new[] { "Slash effect", "Slash effect (3)", "Slash effect (2)", "System flash" }, Texts(tree.Nodes));
+            var root = Sample.catalog.getRootFolderFromSignature(4399);
+            Assert.All(root.Childs, x => Assert.Same(root, x.Parent));
             var sprites = new[] { "Slash effect", "Slash effect (2)", "Slash effect (3)" }.Select(n => (NSprite)Node(n + "/slash").Tag).ToList();
             Assert.Equal(3, sprites.Select(x => x.guId).Distinct().Count());
             Assert.All(sprites, x => Assert.Same(x, Sample.catalog.getItemFromGuid(x.guId)));
