@@ -1465,10 +1465,16 @@ namespace EffectEditorPlugin
                     if (dialog.ShowDialog(this) == DialogResult.OK)
                     {
                         List<NSprite> sprites = catalog.getFilteredItemList(typeof(NSprite)).Cast<NSprite>().ToList();
+                        // Motions of different sets can share a name. A name this export has
+                        // already written is numbered, so no file overwrites another.
+                        var fileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                         foreach (NSprite sprite in sprites)
                         {
                             string data = sprite.saveToCsv(catalog);
-                            using (StreamWriter stream = new StreamWriter(dialog.SelectedPath + "\\" + sprite.name + ".csv", false, Encoding.ASCII))
+                            string fileName = sprite.name;
+                            for (int i = 2; !fileNames.Add(fileName); i++)
+                                fileName = sprite.name + " (" + i + ")";
+                            using (StreamWriter stream = new StreamWriter(dialog.SelectedPath + "\\" + fileName + ".csv", false, Encoding.ASCII))
                             {
                                 stream.Write(data);
                                 stream.Close();

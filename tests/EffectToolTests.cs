@@ -315,6 +315,19 @@ namespace EffectEditorPlugin.Tests
                 TestUtil.Call(tool, "toolStripButton3_Click", TestUtil.Get<ToolStripButton>(tool, "toolStripButton1"), EventArgs.Empty);
 
             Assert.Equal(Sample.motion.saveToCsv(Sample.catalog), File.ReadAllText(file));
+
+            // Exporting all writes one file a sprite; a name taken by another set's motion is numbered.
+            Select("Slash effect");
+            Duplicate();
+            var dir = Path.Combine(Path.GetTempPath(), "EffectEditorTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (TestUtil.OnModal(f =>
+            {
+                TestUtil.Get<FolderBrowserDialog>(AllControls(f).OfType<TreeView>().First(), "parentDialog").SelectedPath = dir;
+                f.BeginInvoke(new Action(AllControls(f).OfType<Button>().First(x => x.Text == "OK").PerformClick));
+            }))
+                Click("toolStripButton3_Click");
+            Assert.Equal(new[] { "flash.csv", "slash (2).csv", "slash.csv" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(x => x));
         }
 
         [Fact]
