@@ -241,9 +241,8 @@ namespace EffectEditorPlugin
                             }
                             break;
                         case PropertyIndex.Image:
-                            // The index is checked against the loaded name list because graphics
-                            // whose id no longer resolves are skipped there, so the list can be
-                            // shorter than rom.graphics.
+                            // The index is checked against the loaded name list, which holds one
+                            // name per entry of rom.graphics.
                             if (nodeDef.cell?.isEmpty == false && graphics_names.Count > nodeDef.cell.graphicIndex)
                             {
                                 item = Properties.Resources.str_CellChange + graphics_names[nodeDef.cell.graphicIndex] +
@@ -297,6 +296,12 @@ namespace EffectEditorPlugin
                 if (childItem != null)
                 {
                     graphics_names.Add(childItem.name);
+                }
+                else
+                {
+                    // An id that no longer resolves keeps its place, so the names line up with
+                    // rom.graphics.
+                    graphics_names.Add("");
                 }
             }
         }
