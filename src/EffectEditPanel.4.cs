@@ -616,6 +616,7 @@ namespace EffectEditorPlugin
                 // Draw current cell's frame.
                 g.DrawRectangle(pen, rect.Left + 2, rect.Top + 2, rect.Width - 3, rect.Height - 3);
             }
+            pen.Dispose();
         }
 
         private void pictureBox_image_MouseClick(object sender, MouseEventArgs e)
