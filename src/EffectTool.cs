@@ -1042,6 +1042,7 @@ namespace EffectEditorPlugin
 
                             NSpriteSet.Motion motion = new NSpriteSet.Motion();
                             motion.name = sprite.name = Util.CreateNewName(romItems, sprite.name);
+                            romItems.Add(sprite);
                             motion.sprite.setResource(sprite);
 
                             if (paste_index == -1 || paste_index >= set.motions.Count)
