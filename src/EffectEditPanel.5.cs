@@ -132,12 +132,12 @@ namespace EffectEditorPlugin {
         }
 
         private void sbTextBox_rename_Leave(object sender, EventArgs e) {
-            // Only a rename in progress is applied; a finished one keeps its text in the box.
+            // Only a rename in progress is applied. Leave also runs when none is pending, for
+            // example on scroll or delete, or after Escape has hidden the box, and then it stops
+            // here.
             if (!sbTextBox_rename.Visible) { return; }
             sbTextBox_rename.Visible = false;
-            // Empty text means the rename was cancelled, either by Escape or by clearing the text.
-            // Leave can also run when no rename is pending, for example on scroll or delete, and
-            // then it stops here.
+            // Empty text means the rename was cancelled by clearing the text.
             if (sbTextBox_rename.Text == "") { return; }
             int _changeIndex = (int)sbTextBox_rename.Tag;
 
