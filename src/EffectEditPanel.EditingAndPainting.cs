@@ -206,9 +206,7 @@ namespace EffectEditorPlugin
                         }
                     }
                     SetProperties(PropType.PROP_NODE, outNode);
-                    // The literal 5 is taken as the first layer row here, where other code uses
-                    // ROW_NODE_START.
-                    this.currentRowIndex = 5 + (int)rom.nodeNum - (int)outNode.index - 1;
+                    this.currentRowIndex = ROW_NODE_START + rom.nodeNum - outNode.index - 1;
                     this.currentColIndex = fi;
                 }
             }

@@ -24,12 +24,12 @@ namespace EffectEditorPlugin {
             if (e.Button != MouseButtons.Left) {
                 return;
             }
-            if (e.RowIndex <= 4){
+            if (e.RowIndex < ROW_NODE_START){
                 return;
             }
             // Rows 0 to 4 are fixed rows above the layers, and layers are listed in reverse node
             // order. For example, with nodeNum 3, row 5 maps to node 2 and row 7 maps to node 0.
-            int _nodeIndex = rom.nodeNum - (e.RowIndex - 5) - 1;
+            int _nodeIndex = rom.nodeNum - (e.RowIndex - ROW_NODE_START) - 1;
 
             // Icon hit zones are measured from the right edge of the row header. The eye icon is
             // rightmost, then the lock icon, then the mask icon. Clicks further left fall through
@@ -106,10 +106,10 @@ namespace EffectEditorPlugin {
             if (e.Button != MouseButtons.Left) {
                 return;
             }
-            if (e.RowIndex <= 4) {
+            if (e.RowIndex < ROW_NODE_START) {
                 return;
             }
-            int _nodeIndex = rom.nodeNum - (e.RowIndex - 5) - 1;
+            int _nodeIndex = rom.nodeNum - (e.RowIndex - ROW_NODE_START) - 1;
 
             // All three conditions hold only when the pointer is left of every icon zone. So a
             // double-click on the name area opens the rename box, while double-clicks on icons are
@@ -145,7 +145,7 @@ namespace EffectEditorPlugin {
 
             // This is the inverse of the row-to-node mapping used in the click handlers. For
             // example, with nodeNum 3, node 2 maps to row 5 + 3 - 2 - 1 = 5.
-            var _row = rom.nodeNum - _changeIndex + 5 - 1;
+            var _row = rom.nodeNum - _changeIndex + ROW_NODE_START - 1;
 
             dataGridView_timeline.Rows[_row].HeaderCell.Value = sbTextBox_rename.Text;
             dataGridView_timeline.AutoResizeRowHeadersWidth(DataGridViewRowHeadersWidthSizeMode.AutoSizeToAllHeaders);
@@ -291,7 +291,7 @@ namespace EffectEditorPlugin {
         }
 
         private void toolStripMenuItem_upLayer_Click(object sender, EventArgs e) {
-            var _tmpnodeIndex = rom.nodeNum - (copyInfo.tmpRow - 5) - 1;
+            var _tmpnodeIndex = rom.nodeNum - (copyInfo.tmpRow - ROW_NODE_START) - 1;
             // The layer with the highest index is already at the top and cannot move up. Every
             // frame swaps the indices of the node and its upper neighbour.
             if (_tmpnodeIndex < 0 || _tmpnodeIndex >= rom.nodeNum - 1) { return; }
@@ -346,7 +346,7 @@ namespace EffectEditorPlugin {
         }
 
         private void toolStripMenuItem_downLayer_Click(object sender, EventArgs e) {
-            var _tmpnodeIndex = rom.nodeNum - (copyInfo.tmpRow - 5) - 1;
+            var _tmpnodeIndex = rom.nodeNum - (copyInfo.tmpRow - ROW_NODE_START) - 1;
             // Node 0 is already at the bottom and cannot move down. Otherwise this mirrors the up
             // move, with the neighbour below.
             if (_tmpnodeIndex < 1 || _tmpnodeIndex >= rom.nodeNum) { return; }
@@ -415,8 +415,8 @@ namespace EffectEditorPlugin {
             }
             rom.setTiming(rom.timeline.Count, timing, true);
 
-            // The new rightmost cell in row 1 must accept edits like the other frame cells.
-            dataGridView_timeline.Rows[1].Cells[dataGridView_timeline.ColumnCount - 1].ReadOnly = false;
+            // The new rightmost cell in the duration row must accept edits like the other frame cells.
+            dataGridView_timeline.Rows[ROW_FRAME].Cells[dataGridView_timeline.ColumnCount - 1].ReadOnly = false;
 
             if (inIsPaste) {
                 doPaste(true);
@@ -499,7 +499,7 @@ namespace EffectEditorPlugin {
         private void toolStripMenuItem_pasteLayer_Click(object sender, EventArgs e) {
             // Clipboard layout: four Int32 header values, then entries made of a bool flag, an
             // Int32 timing, the node data and a graphics Guid. A negative timing ends reading.
-            byte _paramNodeIndex = (byte)(rom.nodeNum - (copyInfo.tmpRow - 5) - 1);
+            byte _paramNodeIndex = (byte)(rom.nodeNum - (copyInfo.tmpRow - ROW_NODE_START) - 1);
             if (_paramNodeIndex < 0 || _paramNodeIndex >= rom.nodeNum) { return; }
 
             using (MemoryStream ms = new MemoryStream(copyInfo.buf)) {

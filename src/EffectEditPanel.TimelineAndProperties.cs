@@ -55,18 +55,18 @@ namespace EffectEditorPlugin
             // Rows 0 to 4 are fixed (start, duration, screen flash, target flash, sound), and one
             // row per layer follows from row 5. Rows are only added here. Removal is done by the
             // layer button handler.
-            if (5 + rom.nodeNum > dataGridView_timeline.RowCount)
+            if (ROW_NODE_START + rom.nodeNum > dataGridView_timeline.RowCount)
             {
-                dataGridView_timeline.Rows.Add(5 + rom.nodeNum - dataGridView_timeline.RowCount);
+                dataGridView_timeline.Rows.Add(ROW_NODE_START + rom.nodeNum - dataGridView_timeline.RowCount);
                 string[] columns = Properties.Resources.str_SpriteToolColumnNames.Split(Global.SEPARATOR_ITEM);
                 dataGridView_timeline.TopLeftHeaderCell.Value = columns[0];
-                dataGridView_timeline.Rows[0].HeaderCell.Value = columns[1];
-                dataGridView_timeline.Rows[1].HeaderCell.Value = columns.Length > 5 ? columns[5] : "";
+                dataGridView_timeline.Rows[ROW_TIMING].HeaderCell.Value = columns[1];
+                dataGridView_timeline.Rows[ROW_FRAME].HeaderCell.Value = columns.Length > 5 ? columns[5] : "";
                 // The resource order does not match the row order: column name 2 labels the sound
                 // row 4, and names 3 and 4 label the flash rows.
-                dataGridView_timeline.Rows[4].HeaderCell.Value = columns[2];
-                dataGridView_timeline.Rows[2].HeaderCell.Value = columns[3];
-                dataGridView_timeline.Rows[3].HeaderCell.Value = columns[4];
+                dataGridView_timeline.Rows[ROW_SE].HeaderCell.Value = columns[2];
+                dataGridView_timeline.Rows[ROW_SCREEN_FLASH].HeaderCell.Value = columns[3];
+                dataGridView_timeline.Rows[ROW_TARGET_FLASH].HeaderCell.Value = columns[4];
                 dataGridView_timeline.AutoResizeRowHeadersWidth(DataGridViewRowHeadersWidthSizeMode.AutoSizeToAllHeaders);
                 // The header is widened past the text width to leave room for the eye and lock
                 // icons drawn in the row headers.
@@ -88,7 +88,7 @@ namespace EffectEditorPlugin
                 {
                     dataGridView_timeline.Rows[rowIdx].HeaderCell.ToolTipText = tip;
                 }
-                if (rowIdx >= 5)
+                if (rowIdx >= ROW_NODE_START)
                 {
                     while (rowIdx < dataGridView_timeline.Rows.Count)
                     {
@@ -103,9 +103,9 @@ namespace EffectEditorPlugin
             {
                 switch (row.Index)
                 {
-                case 0:
-                case 1:
-                    bool isStartRow = row.Index == 0;
+                case ROW_TIMING:
+                case ROW_FRAME:
+                    bool isStartRow = row.Index == ROW_TIMING;
                     for (int i = 0; i < row.Cells.Count; i++)
                     {
                         // Existing numeric cells are reused so their current values survive. A
@@ -157,29 +157,29 @@ namespace EffectEditorPlugin
                 // The column header shows the timing in seconds at 60 per second, rounded to two
                 // places. For example, timing 90 shows as 1.5.
                 dataGridView_timeline.Columns[idx].HeaderText = Math.Round(frame.timing/60.0f, 2).ToString();
-                dataGridView_timeline.Rows[0].Cells[idx].Value = frame.timing;
+                dataGridView_timeline.Rows[ROW_TIMING].Cells[idx].Value = frame.timing;
                 // The duration row is the gap to the next frame's timing. For example, timings 0
                 // and 30 give the first frame a duration of 30. The last frame has no successor,
                 // so it always shows 1, and its cell is pinned to 1 and made read-only below.
-                dataGridView_timeline.Rows[1].Cells[idx].Value = (f+1 < rom.timeline.Count ? rom.timeline[f+1].timing - frame.timing : 1);
+                dataGridView_timeline.Rows[ROW_FRAME].Cells[idx].Value = (f+1 < rom.timeline.Count ? rom.timeline[f+1].timing - frame.timing : 1);
 
                 if (frame.screenFlash != null)
                 {
-                    dataGridView_timeline.Rows[2].Cells[idx].Value = frame.screenFlash.color.r.ToString() + "," + frame.screenFlash.color.g.ToString() + "," +
+                    dataGridView_timeline.Rows[ROW_SCREEN_FLASH].Cells[idx].Value = frame.screenFlash.color.r.ToString() + "," + frame.screenFlash.color.g.ToString() + "," +
                             frame.screenFlash.color.b.ToString() + "," + frame.screenFlash.color.a.ToString();
                 }
                 else
                 {
-                    dataGridView_timeline.Rows[2].Cells[idx].Value = "";
+                    dataGridView_timeline.Rows[ROW_SCREEN_FLASH].Cells[idx].Value = "";
                 }
                 if (frame.targetFlash != null)
                 {
-                    dataGridView_timeline.Rows[3].Cells[idx].Value = frame.targetFlash.color.r.ToString() + "," + frame.targetFlash.color.g.ToString() + "," +
+                    dataGridView_timeline.Rows[ROW_TARGET_FLASH].Cells[idx].Value = frame.targetFlash.color.r.ToString() + "," + frame.targetFlash.color.g.ToString() + "," +
                             frame.targetFlash.color.b.ToString() + "," + frame.targetFlash.color.a.ToString();
                 }
                 else
                 {
-                    dataGridView_timeline.Rows[3].Cells[idx].Value = "";
+                    dataGridView_timeline.Rows[ROW_TARGET_FLASH].Cells[idx].Value = "";
                 }
                 // When the sound id no longer resolves to a SoundResource, the cell keeps whatever
                 // value it already had.
@@ -188,27 +188,27 @@ namespace EffectEditorPlugin
                     SoundResource soundRes = EffectTool.selfDef.catalog.getItemFromGuid(frame.se, false) as SoundResource;
                     if (soundRes != null)
                     {
-                        dataGridView_timeline.Rows[4].Cells[idx].Value = soundRes.name;
+                        dataGridView_timeline.Rows[ROW_SE].Cells[idx].Value = soundRes.name;
                     }
                 }
                 else
                 {
-                    dataGridView_timeline.Rows[4].Cells[idx].Value = "";
+                    dataGridView_timeline.Rows[ROW_SE].Cells[idx].Value = "";
                 }
                 // Every layer cell in this column is cleared first, because the loop below appends
                 // text to the existing value.
                 for (int n = 0; n < rom.nodeNum; n++)
                 {
-                    dataGridView_timeline.Rows[5 + n].Cells[idx].Value = "";
+                    dataGridView_timeline.Rows[ROW_NODE_START + n].Cells[idx].Value = "";
                 }
                 foreach (NSprite.NodeDef nodeDef in frame.nodes)
                 {
                     // Layer rows are stored in reverse: node index 0 lands on the last row. For
                     // example, with nodeNum 3, index 0 goes to row 7 and index 2 goes to row 5.
-                    int rIdx = 5 + rom.nodeNum - nodeDef.index - 1;
+                    int rIdx = ROW_NODE_START + rom.nodeNum - nodeDef.index - 1;
                     DataGridViewRow row = dataGridView_timeline.Rows[rIdx];
                     bool isAdded = false;
-                    for (int pIdx = 0; pIdx < 5; pIdx++)
+                    for (int pIdx = 0; pIdx < (int)PropertyIndex.Count; pIdx++)
                     {
                         string item = null;
                         switch((PropertyIndex)pIdx)
@@ -275,7 +275,7 @@ namespace EffectEditorPlugin
             for (int i = 0; i < dataGridView_timeline.RowCount; i++)
             {
                 DataGridViewRow row = dataGridView_timeline.Rows[i];
-                RowHeightArray[i] = (i >= 5 && row.Height < headerTextHeight ? headerTextHeight : row.Height);
+                RowHeightArray[i] = (i >= ROW_NODE_START && row.Height < headerTextHeight ? headerTextHeight : row.Height);
             }
             dataGridView_timeline.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.None;
             for (int i = 0; i < dataGridView_timeline.RowCount; i++)
@@ -682,7 +682,7 @@ namespace EffectEditorPlugin
                 {
                     // The old last duration becomes editable because it now has a following frame.
                     // A right click does the reverse after removing a frame.
-                    dataGridView_timeline.Rows[1].Cells[dataGridView_timeline.ColumnCount - 1].ReadOnly = false;
+                    dataGridView_timeline.Rows[ROW_FRAME].Cells[dataGridView_timeline.ColumnCount - 1].ReadOnly = false;
                 }
                 rom.getFrame(rom.timeline.Count, true);
             }
@@ -703,7 +703,7 @@ namespace EffectEditorPlugin
                 rom.timeline.RemoveAt(rom.timeline.Count - 1);
                 if (dataGridView_timeline.ColumnCount >= 2)
                 {
-                    dataGridView_timeline.Rows[1].Cells[dataGridView_timeline.ColumnCount - 2].ReadOnly = true;
+                    dataGridView_timeline.Rows[ROW_FRAME].Cells[dataGridView_timeline.ColumnCount - 2].ReadOnly = true;
                 }
             }
             reflectToRom();
@@ -750,7 +750,7 @@ namespace EffectEditorPlugin
             }
             else
             {
-                dataGridView_timeline.Rows.Add(5 + newNodeNum - dataGridView_timeline.RowCount);
+                dataGridView_timeline.Rows.Add(ROW_NODE_START + newNodeNum - dataGridView_timeline.RowCount);
             }
 
             if (!loading)
