@@ -28,7 +28,7 @@ namespace EffectEditorPlugin
             {
                 return;
             }
-            Yukar.Common.Resource.NSprite.Frame frm = this.rom.timeline[(int)copyInfo.tmpColumn];
+            Yukar.Common.Resource.NSprite.Frame frm = this.rom.timeline[copyInfo.tmpColumn];
             if (MessageBox.Show(this, String.Format(Properties.Resources.str_DeleteCatalogItem, Properties.Resources.str_Frame + frm.timing.ToString()), Properties.Resources.str_Caution, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.Cancel)
             {
                 return;
@@ -51,7 +51,7 @@ namespace EffectEditorPlugin
                 // When a middle frame is removed, the gap it leaves is closed by shifting every
                 // later frame earlier. Example: timings 0, 10, 25, removing the 10 frame gives
                 // diff 15, so 25 becomes 10. Deleting the last frame gives diff 0 and no shift.
-                diff = ((copyInfo.tmpColumn + 1) < this.rom.timeline.Count) ? (this.rom.timeline[(int)(copyInfo.tmpColumn + 1)].timing - this.rom.timeline[(int)copyInfo.tmpColumn].timing) : 0;
+                diff = ((copyInfo.tmpColumn + 1) < this.rom.timeline.Count) ? (this.rom.timeline[copyInfo.tmpColumn + 1].timing - this.rom.timeline[copyInfo.tmpColumn].timing) : 0;
                 this.rom.timeline.RemoveAt(copyInfo.tmpColumn);
                 //ƒZƒ‹‚ج‚آ”‚ھ1‚ض‚ç‚³‚ê‚éپB
                 this.dataGridView_timeline.Rows[ROW_FRAME].Cells[this.dataGridView_timeline.ColumnCount - 2].ReadOnly = true;
@@ -826,16 +826,15 @@ namespace EffectEditorPlugin
                     Rectangle rect = new Rectangle(e.RowBounds.Left, e.RowBounds.Top, dgv.RowHeadersWidth, e.RowBounds.Height);
                     Graphics g = e.Graphics;
                     // The same bottom-up mapping turns the grid row into a layer index.
-                    int idx = (int)rom.nodeNum - (e.RowIndex - ROW_NODE_START) - 1;
+                    int idx = rom.nodeNum - (e.RowIndex - ROW_NODE_START) - 1;
                     var info = rom.getLayerInfo(idx);
                     if (info.type == NSprite.LayerSettings.LayerType.MASK)
                     {
-                        Rectangle rr = rect;
                         // The mask color comes from the mask number and cycles through the colors
                         // list when there are more masks than colors.
                         using (SolidBrush brush = new SolidBrush(colors[rom.GetMaskNumber(idx) % colors.Length]))
                         {
-                            g.FillRectangle(brush, rr);
+                            g.FillRectangle(brush, rect);
                         }
                         // The header text is drawn again in white over the filled mask header so
                         // it stays readable.

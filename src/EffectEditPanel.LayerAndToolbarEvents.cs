@@ -221,7 +221,7 @@ namespace EffectEditorPlugin {
             } else {
                 inToolStripButton.Text = _resultTexture.Name;
             }
-            inToolStripButton.Tag = (object)_resultTexture;
+            inToolStripButton.Tag = _resultTexture;
             string _path = (_resultTexture != null) ? _resultTexture.path : null;
             if (inIsTarget) {
                 effectPreviewControl.targetImagePath = _path;

@@ -769,10 +769,9 @@ namespace EffectEditorPlugin
                 {
                     //フレーム取得
                     Frame frame = rom.getFrame(cell.ColumnIndex, false);
-                    int curRow = cell.RowIndex;
                     //コピーに行ったセルのノード番を取得
                     byte index = (byte)(rom.nodeNum - (cell.RowIndex - ROW_NODE_START) - 1);
-                    switch (curRow)
+                    switch (cell.RowIndex)
                     {
                         case ROW_FRAME: //制御トラック
                             int val;

@@ -455,7 +455,6 @@ namespace EffectEditorPlugin
                 // Properties missing from this node are filled in with copies of the most recent
                 // values. This lets the editor show inherited values without sharing objects with
                 // other frames.
-                NSprite.NodeDef recentData = this.recentData;
                 currentNode = new NSprite.NodeDef(node);
                 if (recentData != null)
                 {
@@ -756,7 +755,6 @@ namespace EffectEditorPlugin
             if (!loading)
             {
                 rom.nodeNum = newNodeNum;
-                int id = 0;
                 foreach (Frame f in rom.timeline)
                 {
                     // Node changes for layers beyond the new count are dropped, iterating
@@ -768,7 +766,6 @@ namespace EffectEditorPlugin
                             f.nodes.RemoveAt(i);
                         }
                     }
-                    id++;
                 }
                 reflectToRom();
                 requestReflectFromRom();

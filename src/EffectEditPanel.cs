@@ -797,7 +797,7 @@ namespace EffectEditorPlugin
             foreach (var frame in this.rom.timeline)
             {
                 // Walks backwards so RemoveAt does not shift nodes that have not been visited yet.
-                for (int i = frame.nodes.Count() - 1; i >= 0; i--)
+                for (int i = frame.nodes.Count - 1; i >= 0; i--)
                 {
                     if (frame.nodes[i].isEmpty())
                     {

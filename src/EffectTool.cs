@@ -187,11 +187,10 @@ namespace EffectEditorPlugin
             {
                 if (motion.sprite.getGuid() == sprite.guId)
                 {
-                    var removeNode = motion;
                     // Remove before Insert, so the index refers to the list without the moved
                     // item. A motion moving from 0 to node index 2 ends up third.
-                    owner.motions.Remove(removeNode);
-                    folder.motions.Insert(inNode.Index, removeNode);
+                    owner.motions.Remove(motion);
+                    folder.motions.Insert(inNode.Index, motion);
                     break;
                 }
             }
@@ -1629,18 +1628,17 @@ namespace EffectEditorPlugin
                 var rom = SBTreeView.getNodeTag(eachNode) as RomItem;
                 if (rom != null && inRomItem == rom)
                 {
-                    SBControl.SBTreeView sBTreeView = treeView_effectList;
                     // Invalidates the whole row width rather than the node bounds, because
                     // DrawNode paints the thumbnail to the left of e.Node.Bounds. Update forces
                     // the repaint to happen now instead of waiting for the next idle.
                     Rectangle insertRect = new Rectangle();
                     insertRect.X = 0;
                     insertRect.Y = eachNode.Bounds.Y;
-                    insertRect.Width = sBTreeView.Width;
+                    insertRect.Width = treeView_effectList.Width;
                     insertRect.Height = eachNode.Bounds.Height;
 
-                    sBTreeView.Invalidate(insertRect);
-                    sBTreeView.Update();
+                    treeView_effectList.Invalidate(insertRect);
+                    treeView_effectList.Update();
                     break;
                 }
             }
@@ -1677,10 +1675,9 @@ namespace EffectEditorPlugin
                             if (backgroundWorker1.CancellationPending)
                                 break;
                         }
-                        System.Drawing.Bitmap bitmap;
                         // The bitmap is built only to learn whether a thumbnail now exists. Only
                         // then is the matching list item and tree row repainted.
-                        if (!backgroundWorker1.CancellationPending && (bitmap = Util.CreateThumbnail(rom, this.sbListView1.LargeImageList.ImageSize)) != null)
+                        if (!backgroundWorker1.CancellationPending && Util.CreateThumbnail(rom, this.sbListView1.LargeImageList.ImageSize) != null)
                         {
                             this.InvalidateFolderListView(rom);
                         }
@@ -1731,14 +1728,11 @@ namespace EffectEditorPlugin
             var rom = SBTreeView.getNodeTag(e.Node) as RomItem;
             if (rom != null)
             {
-                if (rom != null)
-                {
-                    itemImage = Util.GetThumbnail(rom, this.sbListView1.LargeImageList.ImageSize);
-                    // A missing thumbnail is queued once. The Contains check keeps repeated paints
-                    // from piling up duplicates, and the loading image is drawn in the meantime.
-                    if (itemImage == null && !createRomThumbnailList.Contains(rom))
-                        createRomThumbnailList.Add(rom);
-                }
+                itemImage = Util.GetThumbnail(rom, this.sbListView1.LargeImageList.ImageSize);
+                // A missing thumbnail is queued once. The Contains check keeps repeated paints
+                // from piling up duplicates, and the loading image is drawn in the meantime.
+                if (itemImage == null && !createRomThumbnailList.Contains(rom))
+                    createRomThumbnailList.Add(rom);
             }
             var imageRect = rect;
             // Centres the image-list-sized icon inside the square. A 24-pixel image in a 32-pixel
@@ -1816,7 +1810,6 @@ namespace EffectEditorPlugin
             string[] ss = inSearchText.Split(seps, StringSplitOptions.RemoveEmptyEntries);
             foreach (string s in ss)
             {
-                var searchWord = s;
                 // Words starting with an ASCII or full-width '#' are tags; the rest are keywords.
                 // Both are upper-cased for a case-insensitive match. Commas, spaces and their
                 // full-width forms separate words.
@@ -1826,7 +1819,7 @@ namespace EffectEditorPlugin
                 }
                 else
                 {
-                    keywords.Add(searchWord.ToUpper());
+                    keywords.Add(s.ToUpper());
                 }
             }
         }
