@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SBControl.Util;
 using EffectEditorPlugin.Properties;
-using EffectEditorPlugin;
 
 using Yukar.Common.Resource;
 using Yukar.Engine;

@@ -12,12 +12,9 @@ using Yukar.Common;
 using Yukar.Common.Resource;
 using Yukar.Engine;
 using Yukar.Tool;
-using ImageList = System.Collections.Generic.List<System.Drawing.Image>;
 using static Yukar.Common.Resource.NSprite;
 using Texture = Yukar.Common.Resource.Texture;
 using Util = Yukar.Common.Util;
-using ColorFormat = System.Drawing.Imaging.ColorPalette;
-using EffectEditorPlugin;
 using Yukar.Common.Rom;
 
 namespace EffectEditorPlugin
