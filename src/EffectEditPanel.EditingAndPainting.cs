@@ -53,7 +53,7 @@ namespace EffectEditorPlugin
                 // diff 15, so 25 becomes 10. Deleting the last frame gives diff 0 and no shift.
                 diff = ((copyInfo.tmpColumn + 1) < this.rom.timeline.Count) ? (this.rom.timeline[copyInfo.tmpColumn + 1].timing - this.rom.timeline[copyInfo.tmpColumn].timing) : 0;
                 this.rom.timeline.RemoveAt(copyInfo.tmpColumn);
-                //ƒZƒ‹‚ج‚آ”‚ھ1‚ض‚ç‚³‚ê‚éپB
+                //セルの個数が1へらされる。
                 this.dataGridView_timeline.Rows[ROW_FRAME].Cells[this.dataGridView_timeline.ColumnCount - 2].ReadOnly = true;
             }
             if (0 < diff)
