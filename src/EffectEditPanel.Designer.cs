@@ -257,7 +257,7 @@ namespace EffectEditorPlugin
             this.sbToolStripButton_shift.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
             this.sbToolStripButton_shift.Image = Properties.Resources._24_scroll;
             this.sbToolStripButton_shift.Text = "Shift all positions";
-            this.sbToolStripButton_shift.CheckStateChanged += this.sbToolStripButton1_CheckStateChanged;
+            this.sbToolStripButton_shift.CheckStateChanged += this.sbToolStripButton_shift_CheckStateChanged;
             // 
             // effectPreviewControl
             // 

@@ -189,11 +189,11 @@ namespace EffectEditorPlugin
                     var targetCell = this.dataGridView_timeline.Rows[this.dataGridView_timeline.Rows.Count - outNode.index - 1].Cells[fi];
                     if (this.dataGridView_timeline.CurrentCell != targetCell)
                     {
-                        // linkLayerMakerEnabled is off while the current cell is moved from code,
+                        // linkLayerMarkerEnabled is off while the current cell is moved from code,
                         // so the grid's own handlers do not act on the change.
-                        this.linkLayerMakerEnabled = false;
+                        this.linkLayerMarkerEnabled = false;
                         this.dataGridView_timeline.CurrentCell = targetCell;
-                        this.linkLayerMakerEnabled = true;
+                        this.linkLayerMarkerEnabled = true;
                     }
                     if (!targetCell.Displayed)
                     {

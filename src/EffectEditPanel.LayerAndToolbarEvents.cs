@@ -498,8 +498,8 @@ namespace EffectEditorPlugin {
         private void toolStripMenuItem_pasteLayer_Click(object sender, EventArgs e) {
             // Clipboard layout: four Int32 header values, then entries made of a bool flag, an
             // Int32 timing, the node data and a graphics Guid. A negative timing ends reading.
-            byte _paramNodeIndex = (byte)(rom.nodeNum - (copyInfo.tmpRow - ROW_NODE_START) - 1);
-            if (_paramNodeIndex < 0 || _paramNodeIndex >= rom.nodeNum) { return; }
+            byte _nodeIndex = (byte)(rom.nodeNum - (copyInfo.tmpRow - ROW_NODE_START) - 1);
+            if (_nodeIndex < 0 || _nodeIndex >= rom.nodeNum) { return; }
 
             using (MemoryStream ms = new MemoryStream(copyInfo.buf)) {
                 using (BinaryReader br = new BinaryReader(ms)) {
@@ -508,22 +508,22 @@ namespace EffectEditorPlugin {
                     br.ReadInt32();
                     br.ReadInt32();
                     while (ms.Position != ms.Length) {
-                        var _hasImg = br.ReadBoolean();
-                        if (_hasImg) {
-                            var _param = br.ReadInt32();
-                            if (_param < 0) { break; }
+                        var _hasNode = br.ReadBoolean();
+                        if (_hasNode) {
+                            var _timing = br.ReadInt32();
+                            if (_timing < 0) { break; }
                             // A frame and node are created at that timing if missing, and the node
                             // takes the target layer's index.
-                            NSprite.NodeDef _current = rom.getFrameByTiming(_param, true).getNode(_paramNodeIndex, true);
+                            NSprite.NodeDef _current = rom.getFrameByTiming(_timing, true).getNode(_nodeIndex, true);
                             _current.load(br);
                             _current.SetGraphicsGuid(rom, Yukar.Common.Util.readGuid(br));
-                            _current.index = _paramNodeIndex;
+                            _current.index = _nodeIndex;
                         }
                     }
                 }
             }
             // A copied mask layer makes the target layer a mask.
-            if (copyInfo.copyFlag == CopyFlag.MASK) { rom.getLayerInfo(_paramNodeIndex).type = NSprite.LayerSettings.LayerType.MASK; }
+            if (copyInfo.copyFlag == CopyFlag.MASK) { rom.getLayerInfo(_nodeIndex).type = NSprite.LayerSettings.LayerType.MASK; }
 
             reflectToRom();
             requestReflectFromRom();
@@ -585,7 +585,7 @@ namespace EffectEditorPlugin {
 
         #endregion
 
-        private void sbToolStripButton1_CheckStateChanged(object sender, EventArgs e) {
+        private void sbToolStripButton_shift_CheckStateChanged(object sender, EventArgs e) {
             this.panel_scroll.Visible = this.sbToolStripButton_shift.Checked;
         }
 

@@ -400,7 +400,7 @@ namespace EffectEditorPlugin
                 // マウスのボタンが押されている場合は選択操作中
                 // 選択操作が確定してから動作したいためにButtonが押されているときはreturnする
                 updateToolButton();
-                linkLayerMaker();
+                linkLayerMarker();
                 return;
             }
 
@@ -425,7 +425,7 @@ namespace EffectEditorPlugin
 
                 int newTiming = rom.timeline[startPos].timing;
                 effectPreviewControl.setCurrentFrame(newTiming, rom);
-                linkLayerMaker();
+                linkLayerMarker();
 
                 updatePlayTimeLabel(newTiming);
                 updatePlayTimeTrackBar(newTiming);
@@ -455,17 +455,17 @@ namespace EffectEditorPlugin
             // カーソル移動(4フレーム目以降)
             updateToolButton();
         }
-        private void linkLayerMaker()
+        private void linkLayerMarker()
         {
             // The flag blocks re-entry if setSelectedNodes fires a selection change back into this
             // method.
-            if (!linkLayerMakerEnabled)
+            if (!linkLayerMarkerEnabled)
             {
-                // linkLayerMakerEnabled中は反応させない
+                // linkLayerMarkerEnabled中は反応させない
                 return;
             }
 
-            linkLayerMakerEnabled = false;
+            linkLayerMarkerEnabled = false;
             {
                 List<int> selectIndices = new List<int>(dataGridView_timeline.SelectedCells.Count);
                 foreach (DataGridViewCell cell in dataGridView_timeline.SelectedCells)
@@ -482,7 +482,7 @@ namespace EffectEditorPlugin
                 }
                 effectPreviewControl.setSelectedNodes(selectIndices);
             }
-            linkLayerMakerEnabled = true;
+            linkLayerMarkerEnabled = true;
         }
         private void dataGridView_timeline_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
@@ -947,7 +947,7 @@ namespace EffectEditorPlugin
 
                 FlashDef readFlash = new FlashDef();
                 NodeDef recentNode = new NodeDef();
-                int paseteX = tmpCellAreaMinX; //貼り付け先
+                int pasteX = tmpCellAreaMinX; //貼り付け先
 
                 //追加のノードを追加する
                 if (copyInfo.tmpRow < 0)
@@ -963,7 +963,7 @@ namespace EffectEditorPlugin
                 }
 
                 //pasteLoopに向けて位置だけ保持
-                long tmpIos = br.BaseStream.Position;
+                long payloadPos = br.BaseStream.Position;
 
                 // 横方向へ
                 bool sameHorizontalSize = (tmpCopyAreaMaxColumn == 1);
@@ -972,52 +972,52 @@ namespace EffectEditorPlugin
                 // down the selection.
                 bool sameVerticalSize = (tmpCopyAreaMaxRow == 1) && (tmpCopyAreaMinRow >= ROW_NODE_START);
                 // When the copied area is one column wide the loop ignores the column count and
-                // runs until paseteX passes the right edge of the target selection, so one copied
+                // runs until pasteX passes the right edge of the target selection, so one copied
                 // column is tiled across every selected column.
                 for (int col = 0;
-                        (col < tmpCopyAreaMaxColumn || sameHorizontalSize) && paseteX <= tmpCellAreaMaxX;
-                        ++col, ++paseteX)
+                        (col < tmpCopyAreaMaxColumn || sameHorizontalSize) && pasteX <= tmpCellAreaMaxX;
+                        ++col, ++pasteX)
                 {
                     if (sameHorizontalSize)
                     {
                         // Rewinding to the saved position makes each repeated column read the same
                         // single-column payload again instead of running past the end of the
                         // buffer.
-                        br.BaseStream.Position = tmpIos;
+                        br.BaseStream.Position = payloadPos;
                     }
 
                     //該当コマの参照を取得
-                    Frame frame = rom.getFrame(paseteX, false);
+                    Frame frame = rom.getFrame(pasteX, false);
 
                     //コピー動作
                     //縦方向へ
-                    int paseteY = tmpCellAreaMinY; //貼り付け先
+                    int pasteY = tmpCellAreaMinY; //貼り付け先
                     int tmpMaxNodeCount = 0; //機能させるためだけに存在するコピーのコピー時に、コピー先行数のインクリメントのトリガー
                     // Records where this column's payload starts, so a single-row layer copy can
                     // be reread for every target row below.
-                    long tmpIosY = br.BaseStream.Position;
+                    long columnPayloadPos = br.BaseStream.Position;
                     for (int row = 0;
-                            (row < tmpCopyAreaMaxRow) || (sameVerticalSize && paseteY <= tmpCellAreaMaxY); ++row)
+                            (row < tmpCopyAreaMaxRow) || (sameVerticalSize && pasteY <= tmpCellAreaMaxY); ++row)
                     {
                         if (sameVerticalSize)
                         {
-                            br.BaseStream.Position = tmpIosY;
+                            br.BaseStream.Position = columnPayloadPos;
                         }
                         // Flash, SE and progress rows are pasted back onto the same row they were
                         // copied from, whatever row is selected; only layer rows follow the
-                        // selection through paseteY.
-                        int paseteCurRow = tmpCopyAreaMinRow + row;
+                        // selection through pasteY.
+                        int pasteCurRow = tmpCopyAreaMinRow + row;
                         //単一コピーである場合の範囲外貼り付け防止
-                        bool notOutOfPasteCell = tmpCellAreaMinY <= paseteCurRow && paseteCurRow <= tmpCellAreaMaxY;
+                        bool notOutOfPasteCell = tmpCellAreaMinY <= pasteCurRow && pasteCurRow <= tmpCellAreaMaxY;
                         //該当コマの移動
-                        switch (paseteCurRow)
+                        switch (pasteCurRow)
                         {
                             case ROW_FRAME: //制御トラック
                                 int val = br.ReadInt32();
                                 if (notOutOfPasteCell)
                                 {
-                                    rom.setFrame(paseteX, val);
-                                    dataGridView_timeline.Rows[paseteCurRow].Cells[paseteX].Value = val;
+                                    rom.setFrame(pasteX, val);
+                                    dataGridView_timeline.Rows[pasteCurRow].Cells[pasteX].Value = val;
                                 }
                                 break;
                             case ROW_SCREEN_FLASH: //画面フラッシュ
@@ -1076,7 +1076,7 @@ namespace EffectEditorPlugin
                                         // from the grid row counted from the bottom. For example,
                                         // with nodeNum 4 the first layer row maps to node 3.
                                         byte index = (byte)(rom.nodeNum -
-                                                (paseteY - ROW_NODE_START) - 1);
+                                                (pasteY - ROW_NODE_START) - 1);
                                         NodeDef node = frame.getNode(index, true);
                                         node.load(br);
                                         node.index = index;
@@ -1084,7 +1084,7 @@ namespace EffectEditorPlugin
                                         // Keeps a copy of the node pasted into the original
                                         // current cell, so that the property refresh below shows
                                         // the pasted data.
-                                        if (paseteY == orgCurCell.RowIndex && paseteX == orgCurCell.ColumnIndex)
+                                        if (pasteY == orgCurCell.RowIndex && pasteX == orgCurCell.ColumnIndex)
                                         {
                                             //現在選択中になるセルがここ
                                             currentNode = new NodeDef(node);
@@ -1109,7 +1109,7 @@ namespace EffectEditorPlugin
                         // further down.
                         if (notOutOfPasteCell || sameVerticalSize)
                         {
-                            ++paseteY;
+                            ++pasteY;
                         }
                     }
                 }

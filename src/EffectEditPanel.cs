@@ -68,7 +68,7 @@ namespace EffectEditorPlugin
         Stack<MemoryStream> redoList = new Stack<MemoryStream>();
         List<RomItem> effectSourceList;
 
-        bool linkLayerMakerEnabled = true;
+        bool linkLayerMarkerEnabled = true;
 
         bool loading;
 
