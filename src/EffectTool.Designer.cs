@@ -34,9 +34,9 @@ namespace EffectEditorPlugin
             this.toolStripButton_paste = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_remove = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
-            this.toolStripButton4 = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton1 = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton3 = new System.Windows.Forms.ToolStripButton();
+            this.toolStripButton_importCsv = new System.Windows.Forms.ToolStripButton();
+            this.toolStripButton_exportCsv = new System.Windows.Forms.ToolStripButton();
+            this.toolStripButton_exportAllCsv = new System.Windows.Forms.ToolStripButton();
             this.captionBar_mapList = new SBControl.SBCaptionBar();
             this.sbListView1 = new SBControl.SBThumbnailListView();
             this.imageList2 = new System.Windows.Forms.ImageList(this.components);
@@ -184,9 +184,9 @@ namespace EffectEditorPlugin
             this.toolStripButton_paste,
             this.toolStripButton_remove,
             this.toolStripSeparator3,
-            this.toolStripButton4,
-            this.toolStripButton1,
-            this.toolStripButton3});
+            this.toolStripButton_importCsv,
+            this.toolStripButton_exportCsv,
+            this.toolStripButton_exportAllCsv});
             this.toolStrip2.LayoutStyle = System.Windows.Forms.ToolStripLayoutStyle.HorizontalStackWithOverflow;
             this.toolStrip2.Name = "toolStrip2";
             // 
@@ -196,7 +196,7 @@ namespace EffectEditorPlugin
             this.toolStripButton_addSpriteSet.Image = global::EffectEditorPlugin.Properties.Resources._24_plusBIG;
             this.toolStripButton_addSpriteSet.Margin = new System.Windows.Forms.Padding(1, 2, 0, 2);
             this.toolStripButton_addSpriteSet.Name = "toolStripButton_addSpriteSet";
-            this.toolStripButton_addSpriteSet.Click += new System.EventHandler(this.toolStripButton_addFolder_Click);
+            this.toolStripButton_addSpriteSet.Click += new System.EventHandler(this.toolStripButton_addSpriteSet_Click);
             // 
             // toolStripButton_add
             // 
@@ -238,31 +238,31 @@ namespace EffectEditorPlugin
             this.toolStripSeparator3.Margin = new System.Windows.Forms.Padding(2, 0, 0, 0);
             this.toolStripSeparator3.Name = "toolStripSeparator3";
             // 
-            // toolStripButton4
+            // toolStripButton_importCsv
             // 
-            resources.ApplyResources(this.toolStripButton4, "toolStripButton4");
-            this.toolStripButton4.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton4.Image = global::EffectEditorPlugin.Properties.Resources._24_csv_import;
-            this.toolStripButton4.Margin = new System.Windows.Forms.Padding(0, 2, 0, 2);
-            this.toolStripButton4.Name = "toolStripButton4";
+            resources.ApplyResources(this.toolStripButton_importCsv, "toolStripButton_importCsv");
+            this.toolStripButton_importCsv.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.toolStripButton_importCsv.Image = global::EffectEditorPlugin.Properties.Resources._24_csv_import;
+            this.toolStripButton_importCsv.Margin = new System.Windows.Forms.Padding(0, 2, 0, 2);
+            this.toolStripButton_importCsv.Name = "toolStripButton_importCsv";
             // 
-            // toolStripButton1
+            // toolStripButton_exportCsv
             // 
-            resources.ApplyResources(this.toolStripButton1, "toolStripButton1");
-            this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton1.Image = global::EffectEditorPlugin.Properties.Resources._24_csv_export;
-            this.toolStripButton1.Margin = new System.Windows.Forms.Padding(0, 2, 0, 2);
-            this.toolStripButton1.Name = "toolStripButton1";
-            this.toolStripButton1.Click += new System.EventHandler(this.toolStripButton3_Click);
+            resources.ApplyResources(this.toolStripButton_exportCsv, "toolStripButton_exportCsv");
+            this.toolStripButton_exportCsv.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.toolStripButton_exportCsv.Image = global::EffectEditorPlugin.Properties.Resources._24_csv_export;
+            this.toolStripButton_exportCsv.Margin = new System.Windows.Forms.Padding(0, 2, 0, 2);
+            this.toolStripButton_exportCsv.Name = "toolStripButton_exportCsv";
+            this.toolStripButton_exportCsv.Click += new System.EventHandler(this.toolStripButton_exportCsv_Click);
             // 
-            // toolStripButton3
+            // toolStripButton_exportAllCsv
             // 
-            resources.ApplyResources(this.toolStripButton3, "toolStripButton3");
-            this.toolStripButton3.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton3.Image = global::EffectEditorPlugin.Properties.Resources._24_csv_exportALL;
-            this.toolStripButton3.Margin = new System.Windows.Forms.Padding(0, 2, 0, 2);
-            this.toolStripButton3.Name = "toolStripButton3";
-            this.toolStripButton3.Click += new System.EventHandler(this.toolStripButton3_Click);
+            resources.ApplyResources(this.toolStripButton_exportAllCsv, "toolStripButton_exportAllCsv");
+            this.toolStripButton_exportAllCsv.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.toolStripButton_exportAllCsv.Image = global::EffectEditorPlugin.Properties.Resources._24_csv_exportALL;
+            this.toolStripButton_exportAllCsv.Margin = new System.Windows.Forms.Padding(0, 2, 0, 2);
+            this.toolStripButton_exportAllCsv.Name = "toolStripButton_exportAllCsv";
+            this.toolStripButton_exportAllCsv.Click += new System.EventHandler(this.toolStripButton_exportCsv_Click);
             // 
             // captionBar_mapList
             // 
@@ -333,10 +333,10 @@ namespace EffectEditorPlugin
             this.ShowOKButton = true;
             this.KeyPreview = true;
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.EffectTool_KeyDown);
-            this.OnOK += new System.EventHandler(this.FormEffect_OnOK);
+            this.OnOK += new System.EventHandler(this.EffectTool_OnOK);
             this.OnApply += new System.EventHandler(this.EffectTool_OnApply);
             this.Deactivate += new System.EventHandler(this.EffectTool_Deactivate);
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormEffect_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.EffectTool_FormClosing);
             this.Controls.SetChildIndex(this.minimizeButton, 0);
             this.Controls.SetChildIndex(this.maximizeButton, 0);
             this.Controls.SetChildIndex(this.closeButton, 0);
@@ -362,8 +362,8 @@ namespace EffectEditorPlugin
         private SBControl.SBToolStrip toolStrip2;
         private System.Windows.Forms.ToolStripButton toolStripButton_add;
         private System.Windows.Forms.ToolStripButton toolStripButton_remove;
-        private System.Windows.Forms.ToolStripButton toolStripButton4;
-        private System.Windows.Forms.ToolStripButton toolStripButton3;
+        private System.Windows.Forms.ToolStripButton toolStripButton_importCsv;
+        private System.Windows.Forms.ToolStripButton toolStripButton_exportAllCsv;
         private SBControl.MultiSelectTreeView treeView_effectList;
         private SBControl.SBContextMenuStrip contextMenuStrip;
         private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItem_cut;
@@ -377,7 +377,7 @@ namespace EffectEditorPlugin
         private System.Windows.Forms.ImageList imageList2;
         private SBControl.SBCaptionBar sbCaptionBar_folder_preview;
         private System.ComponentModel.BackgroundWorker backgroundWorker1;
-        private System.Windows.Forms.ToolStripButton toolStripButton1;
+        private System.Windows.Forms.ToolStripButton toolStripButton_exportCsv;
         private System.Windows.Forms.ToolStripButton toolStripButton_copy;
         private System.Windows.Forms.ToolStripButton toolStripButton_paste;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_rename;

@@ -372,7 +372,7 @@ namespace EffectEditorPlugin
             toolStripButton_add.Enabled =
             ToolStripMenuItem_copy.Enabled =
             ToolStripMenuItem_cut.Enabled =
-            toolStripButton1.Enabled =
+            toolStripButton_exportCsv.Enabled =
             toolStripButton_remove.Enabled = treeView_effectList.SelectedNodes.Count > 0;
 
             var tag = SBTreeView.getNodeTag(treeView_effectList.SelectedNode);
@@ -503,7 +503,7 @@ namespace EffectEditorPlugin
         }
         #endregion
 
-        private void FormEffect_FormClosing(object sender, FormClosingEventArgs e)
+        private void EffectTool_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Stops the thumbnail worker first so it does not read catalog items while the backup
             // is being restored.
@@ -534,8 +534,8 @@ namespace EffectEditorPlugin
                 if (dlg.ShowDialog() != DialogResult.OK)
                     return;
 
-                List<RomItem> brs = dlg.totalNewList;
-                if (brs.Count == 0)
+                List<RomItem> newRoms = dlg.totalNewList;
+                if (newRoms.Count == 0)
                     return;
 
                 // Lets the open panel learn about newly imported resources before sprites
@@ -557,7 +557,7 @@ namespace EffectEditorPlugin
                 }
 
                 treeView_effectList.BeginUpdate();
-                foreach (var rom in brs)
+                foreach (var rom in newRoms)
                 {
                     var tex = rom as Yukar.Common.Resource.Texture;
 
@@ -615,7 +615,7 @@ namespace EffectEditorPlugin
         /// <summary>
         /// セットの追加
         /// </summary>
-        private void toolStripButton_addFolder_Click(object sender, EventArgs e)
+        private void toolStripButton_addSpriteSet_Click(object sender, EventArgs e)
         {
             using (var dlg = new SelectResourceDialog())
             {
@@ -677,7 +677,7 @@ namespace EffectEditorPlugin
         /// <summary>
         /// NodeからRomItemの探索
         /// </summary>
-        private TreeNode findListViewItem(MultiSelectTreeView treeView, RomItem rom)
+        private TreeNode findTreeNode(MultiSelectTreeView treeView, RomItem rom)
         {
             foreach (TreeNode n in treeView.ParseAllNodes())
             {
@@ -693,7 +693,7 @@ namespace EffectEditorPlugin
         private void doRemove(ResourceItem rom, Dictionary<String, int> inUsedFilePathCountDic, bool inIsEnd)
         {
             var removeIndex = 0;
-            TreeNode itemView = findListViewItem(treeView_effectList, rom);
+            TreeNode itemView = findTreeNode(treeView_effectList, rom);
             if (rom is NSprite)
             {
                 (itemView?.Parent?.Tag as NSpriteSet)?
@@ -1427,12 +1427,12 @@ namespace EffectEditorPlugin
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void toolStripButton3_Click(object sender, EventArgs e)
+        private void toolStripButton_exportCsv_Click(object sender, EventArgs e)
         {
-            // One handler serves both export buttons. toolStripButton1 writes the selected motion;
-            // the other writes every sprite in the catalog into the chosen folder, named after
-            // each sprite.
-            if (sender == toolStripButton1)
+            // One handler serves both export buttons. toolStripButton_exportCsv writes the selected
+            // motion; the other writes every sprite in the catalog into the chosen folder, named
+            // after each sprite.
+            if (sender == toolStripButton_exportCsv)
             {
                 var sprite = SBTreeView.getNodeTag(treeView_effectList.SelectedNode) as NSprite;
                 if (sprite == null)
@@ -1487,7 +1487,7 @@ namespace EffectEditorPlugin
         }
         #endregion copyCsvpack
 
-        private void FormEffect_OnOK(object sender, EventArgs e)
+        private void EffectTool_OnOK(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
             // Clearing the update target pushes the last edited rom into the thumbnail queue

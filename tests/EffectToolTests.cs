@@ -142,7 +142,7 @@ namespace EffectEditorPlugin.Tests
         {
             Select("System flash/flash");
             using (Pick("(new)"))
-                Click("toolStripButton_addFolder_Click");
+                Click("toolStripButton_addSpriteSet_Click");
 
             Assert.Equal(new[] { "Slash effect", "Sprite", "System flash" }, Texts(tree.Nodes));
             var root = Sample.catalog.getRootFolderFromSignature(4399);
@@ -312,7 +312,7 @@ namespace EffectEditorPlugin.Tests
                 var save = AllControls(f).OfType<Button>().First(x => x.Text == "Save");
                 f.BeginInvoke(new Action(save.PerformClick));
             }))
-                TestUtil.Call(tool, "toolStripButton3_Click", TestUtil.Get<ToolStripButton>(tool, "toolStripButton1"), EventArgs.Empty);
+                TestUtil.Call(tool, "toolStripButton_exportCsv_Click", TestUtil.Get<ToolStripButton>(tool, "toolStripButton_exportCsv"), EventArgs.Empty);
 
             Assert.Equal(Sample.motion.saveToCsv(Sample.catalog), File.ReadAllText(file));
 
@@ -326,7 +326,7 @@ namespace EffectEditorPlugin.Tests
                 TestUtil.Get<FolderBrowserDialog>(AllControls(f).OfType<TreeView>().First(), "parentDialog").SelectedPath = dir;
                 f.BeginInvoke(new Action(AllControls(f).OfType<Button>().First(x => x.Text == "OK").PerformClick));
             }))
-                Click("toolStripButton3_Click");
+                Click("toolStripButton_exportCsv_Click");
             Assert.Equal(new[] { "flash.csv", "slash (2).csv", "slash.csv" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(x => x));
         }
 
