@@ -67,7 +67,7 @@ namespace EffectEditorPlugin
                 dataGridView_timeline.AutoResizeRowHeadersWidth(DataGridViewRowHeadersWidthSizeMode.AutoSizeToAllHeaders);
                 // The header is widened past the text width to leave room for the eye and lock
                 // icons drawn in the row headers.
-                dataGridView_timeline.RowHeadersWidth += Properties.Resources._24_eyeopen.Width + Properties.Resources._24_unlock.Width/2; ;
+                dataGridView_timeline.RowHeadersWidth += Properties.Resources._24_eyeopen.Width + Properties.Resources._24_unlock.Width/2;
             }
             refreshLayerNames();
 
