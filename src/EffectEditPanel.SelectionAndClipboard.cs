@@ -920,8 +920,8 @@ namespace EffectEditorPlugin
                 }
 
                 //コピー元範囲取得
-                int tmpCopyAreaMaxColumn = br.ReadInt32();    //列方向の長さ
-                int tmpCopyAreaMaxRow = br.ReadInt32();    //行方向の高さ
+                int tmpCopyAreaColumnCount = br.ReadInt32();    //列方向の長さ
+                int tmpCopyAreaRowCount = br.ReadInt32();    //行方向の高さ
                 br.ReadInt32();                       //左の座標
                 // The source left column is read only to move the stream past it; the paste
                 // position comes from the current selection.
@@ -933,12 +933,12 @@ namespace EffectEditorPlugin
                 if (tmpCellAreaMinX == tmpCellAreaMaxX
                     && tmpCellAreaMinY == tmpCellAreaMaxY)
                 {
-                    tmpCellAreaMaxX = tmpCellAreaMinX + (tmpCopyAreaMaxColumn - 1);
+                    tmpCellAreaMaxX = tmpCellAreaMinX + (tmpCopyAreaColumnCount - 1);
                     if (tmpCellAreaMaxX >= dataGridView_timeline.ColumnCount)
                     {
                         tmpCellAreaMaxX = dataGridView_timeline.ColumnCount - 1;
                     }
-                    tmpCellAreaMaxY = tmpCellAreaMinY + (tmpCopyAreaMaxRow - 1);
+                    tmpCellAreaMaxY = tmpCellAreaMinY + (tmpCopyAreaRowCount - 1);
                     if (tmpCellAreaMaxY >= dataGridView_timeline.RowCount)
                     {
                         tmpCellAreaMaxY = dataGridView_timeline.RowCount - 1;
@@ -953,7 +953,7 @@ namespace EffectEditorPlugin
                 if (copyInfo.tmpRow < 0)
                 {
                     //選択行でないとき
-                    int margin = tmpCopyAreaMinRow + tmpCopyAreaMaxRow - ROW_NODE_START - rom.nodeNum;
+                    int margin = tmpCopyAreaMinRow + tmpCopyAreaRowCount - ROW_NODE_START - rom.nodeNum;
                     //コピー元に対してノード数に余裕あるかチェック
                     if (margin > 0)
                     {
@@ -966,16 +966,16 @@ namespace EffectEditorPlugin
                 long payloadPos = br.BaseStream.Position;
 
                 // 横方向へ
-                bool sameHorizontalSize = (tmpCopyAreaMaxColumn == 1);
+                bool sameHorizontalSize = (tmpCopyAreaColumnCount == 1);
                 // A single source row counts as vertically repeatable only when it is a layer row;
                 // a one-row copy of a flash, SE or progress row is pasted once and is never tiled
                 // down the selection.
-                bool sameVerticalSize = (tmpCopyAreaMaxRow == 1) && (tmpCopyAreaMinRow >= ROW_NODE_START);
+                bool sameVerticalSize = (tmpCopyAreaRowCount == 1) && (tmpCopyAreaMinRow >= ROW_NODE_START);
                 // When the copied area is one column wide the loop ignores the column count and
                 // runs until pasteX passes the right edge of the target selection, so one copied
                 // column is tiled across every selected column.
                 for (int col = 0;
-                        (col < tmpCopyAreaMaxColumn || sameHorizontalSize) && pasteX <= tmpCellAreaMaxX;
+                        (col < tmpCopyAreaColumnCount || sameHorizontalSize) && pasteX <= tmpCellAreaMaxX;
                         ++col, ++pasteX)
                 {
                     if (sameHorizontalSize)
@@ -992,12 +992,12 @@ namespace EffectEditorPlugin
                     //コピー動作
                     //縦方向へ
                     int pasteY = tmpCellAreaMinY; //貼り付け先
-                    int tmpMaxNodeCount = 0; //機能させるためだけに存在するコピーのコピー時に、コピー先行数のインクリメントのトリガー
+                    int tmpNodeCount = 0; //機能させるためだけに存在するコピーのコピー時に、コピー先行数のインクリメントのトリガー
                     // Records where this column's payload starts, so a single-row layer copy can
                     // be reread for every target row below.
                     long columnPayloadPos = br.BaseStream.Position;
                     for (int row = 0;
-                            (row < tmpCopyAreaMaxRow) || (sameVerticalSize && pasteY <= tmpCellAreaMaxY); ++row)
+                            (row < tmpCopyAreaRowCount) || (sameVerticalSize && pasteY <= tmpCellAreaMaxY); ++row)
                     {
                         if (sameVerticalSize)
                         {
@@ -1064,7 +1064,7 @@ namespace EffectEditorPlugin
                                 break;
                             default: //ノード
                                 //単一コピーの場合
-                                notOutOfPasteCell = tmpMaxNodeCount <= tmpCellAreaMaxY - tmpCellAreaMinY;
+                                notOutOfPasteCell = tmpNodeCount <= tmpCellAreaMaxY - tmpCellAreaMinY;
                                 if (br.ReadBoolean())
                                 {
                                     // Skips the source frame timing that doCopy writes ahead of
@@ -1101,7 +1101,7 @@ namespace EffectEditorPlugin
                                 }
                                 // Counted for every layer entry, empty or not, so the row limit
                                 // above matches the copied layout.
-                                ++tmpMaxNodeCount;
+                                ++tmpNodeCount;
                                 break;
                         }
                         // The target row only advances for entries that were written, or when one
