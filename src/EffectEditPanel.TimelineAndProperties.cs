@@ -556,44 +556,43 @@ namespace EffectEditorPlugin
             int rowRotateDefType = 0, colRotateDefType = 0;
             int rowCellDefType = 0, colCellDefType = 0;
 
-            Yukar.Tool.Controls.PropertyGridPanel Properties = dataGridView_Properties;
-            if (Properties.GetCellIndex("ColorDefType", ref rowColorDefType, ref colColorDefType) && Properties.Rows[rowColorDefType].Visible)
+            if (dataGridView_Properties.GetCellIndex("ColorDefType", ref rowColorDefType, ref colColorDefType) && dataGridView_Properties.Rows[rowColorDefType].Visible)
             {
-                int ColorDefType = (int)float.Parse(Properties.Rows[rowColorDefType].Cells[colColorDefType].Value.ToString());
+                int colorDefType = (int)float.Parse(dataGridView_Properties.Rows[rowColorDefType].Cells[colColorDefType].Value.ToString());
                 for (int i = 0; i < 4; i++)
                 {
-                    EnableEditState(rowColorDefType+1+i, ColorDefType != 0);
+                    EnableEditState(rowColorDefType+1+i, colorDefType != 0);
                 }
             }
-            if (Properties.GetCellIndex("PosDefType", ref rowPosDefType, ref colPosDefType) && Properties.Rows[rowPosDefType].Visible)
+            if (dataGridView_Properties.GetCellIndex("PosDefType", ref rowPosDefType, ref colPosDefType) && dataGridView_Properties.Rows[rowPosDefType].Visible)
             {
-                int posDefType = (int)float.Parse(Properties.Rows[rowPosDefType].Cells[colPosDefType].Value.ToString());
+                int posDefType = (int)float.Parse(dataGridView_Properties.Rows[rowPosDefType].Cells[colPosDefType].Value.ToString());
                 for (int i = 0; i < 3; i++)
                 {
                     EnableEditState(rowPosDefType+1+i, posDefType != 0);
                 }
             }
-            if (Properties.GetCellIndex("ScaleDefType", ref rowScaleDefType, ref colScaleDefType) && Properties.Rows[rowScaleDefType].Visible)
+            if (dataGridView_Properties.GetCellIndex("ScaleDefType", ref rowScaleDefType, ref colScaleDefType) && dataGridView_Properties.Rows[rowScaleDefType].Visible)
             {
-                int scaleDefType= (int)float.Parse(Properties.Rows[rowScaleDefType].Cells[colScaleDefType].Value.ToString());
+                int scaleDefType= (int)float.Parse(dataGridView_Properties.Rows[rowScaleDefType].Cells[colScaleDefType].Value.ToString());
                 for (int i = 0; i < 2; i++)
                 {
                     EnableEditState(rowScaleDefType+1+i, scaleDefType != 0);
                 }
             }
-            if (Properties.GetCellIndex("RotateDefType", ref rowRotateDefType, ref colRotateDefType) && Properties.Rows[rowRotateDefType].Visible)
+            if (dataGridView_Properties.GetCellIndex("RotateDefType", ref rowRotateDefType, ref colRotateDefType) && dataGridView_Properties.Rows[rowRotateDefType].Visible)
             {
-                int rotateDefType = (int)float.Parse(Properties.Rows[rowRotateDefType].Cells[colRotateDefType].Value.ToString());
+                int rotateDefType = (int)float.Parse(dataGridView_Properties.Rows[rowRotateDefType].Cells[colRotateDefType].Value.ToString());
                 for (int i = 0; i < 1; i++)
                 {
                     EnableEditState(rowRotateDefType+1+i, rotateDefType != 0);
                 }
             }
-            if (Properties.GetCellIndex("CellDefType", ref rowCellDefType, ref colCellDefType) && Properties.Rows[rowCellDefType].Visible)
+            if (dataGridView_Properties.GetCellIndex("CellDefType", ref rowCellDefType, ref colCellDefType) && dataGridView_Properties.Rows[rowCellDefType].Visible)
             {
                 // CellX and CellY become read-only when the chosen texture has a single column or
                 // row. When the selector holds no Guid, the lookup fails and both stay read-only.
-                System.Guid gCellDefType = (Properties.Rows[rowCellDefType].Cells[colCellDefType].Value is System.Guid ? (System.Guid)Properties.Rows[rowCellDefType].Cells[colCellDefType].Value : System.Guid.Empty);
+                System.Guid gCellDefType = (dataGridView_Properties.Rows[rowCellDefType].Cells[colCellDefType].Value is System.Guid ? (System.Guid)dataGridView_Properties.Rows[rowCellDefType].Cells[colCellDefType].Value : System.Guid.Empty);
                 Texture texture = EffectTool.selfDef.catalog.getItemFromGuid(gCellDefType, false) as Texture;
                 int dx = 0;
                 int dy = 0;
