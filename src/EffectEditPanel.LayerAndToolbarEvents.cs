@@ -414,7 +414,7 @@ namespace EffectEditorPlugin {
             }
             rom.setTiming(rom.timeline.Count, timing, true);
 
-            // The new rightmost cell in the duration row must accept edits like the other frame cells.
+            // The new rightmost duration cell must accept edits like the other frame cells.
             dataGridView_timeline.Rows[ROW_FRAME].Cells[dataGridView_timeline.ColumnCount - 1].ReadOnly = false;
 
             if (inIsPaste) {
